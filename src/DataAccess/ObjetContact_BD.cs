@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SQLite;
+using Android.OS;
+using Android.Telephony;
+using WS_SOLVEREN;
+using Android.Content;
+using Android.Provider;
+using Android.Preferences;
+using Android.Widget;
+using Newtonsoft.Json;
+using Java.Util;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// Data access for the ObjetContact table. All members are static and share the single instance
+	/// created by the static constructor.
+	/// </summary>
+	class ObjetContact_BD
+	{
+        SQLiteConnection db;
+        public static ObjetContact_BD me;
+        public static string TABLE_NAME;
+        
+        /// <summary>
+        /// TABLE_NAME is set before the instance is created. Data.Connection must already be open
+        /// when this class is first touched.
+        /// </summary>
+        static ObjetContact_BD(){
+			TABLE_NAME = "ObjetContact";
+            me = new ObjetContact_BD();
+        }
+
+		public ObjetContact_BD()
+		{
+			db = Data.Connection;
+		}
+
+		/// <summary>
+		/// Replaces rows with the same _id and adds new ones. Rows absent from the document stay.
+		/// Nothing checks that the referenced Contact exists.
+		/// </summary>
+		public static void SaveFromJson(System.Json.JsonValue jsonDoc)
+		{
+
+			// An error document writes nothing at all.
+			if (WS_SOLVEREN.WebService_Solveren.isOnError(jsonDoc))
+			{
+				return;
+			}
+
+			// Everything is parsed before the transaction starts, so a bad cast throws before any
+			// row is written.
+			List<ObjetContact> list = new List<ObjetContact>();
+
+			foreach (System.Json.JsonValue o in jsonDoc)
+			{
+				ObjetContact item = new ObjetContact();
+				// A missing key leaves the default value: 0 for the ids, or a null string.
+				if (o.ContainsKey("id_objetcontact")) { item.id_objetcontact = (int)o["id_objetcontact"]; }
+				if (o.ContainsKey("contact_id_contact")) { item.contact_id_contact = (int)o["contact_id_contact"]; }
+				if (o.ContainsKey("objet")) { item.objet = (string)o["objet"]; }
+				list.Add(item);
+			}
+
+			// The whole batch is written in one transaction. If two entries share an id, the later
+			// one wins.
+			me.db.BeginTransaction();
+			foreach (ObjetContact item in list)
+			{
+				System.Console.WriteLine("Save : " + item.id_objetcontact + " / " + item.objet + " / " + item.contact_id_contact);
+				save(item);
+			}
+			me.db.Commit();
+		}
+
+		/// <summary>
+		/// Returns null when no row has this _id.
+		/// </summary>
+		public static ObjetContact getById(int id)
+		{
+			string qs = "select * from " + TABLE_NAME + " where _id = " + id;
+
+            lock (Data.Connection)
+            {
+                IList<ObjetContact> it = me.db.Query<ObjetContact>(qs);
+                if (it.Count == 0)
+				{
+					return null;
+				}
+				return it.First();
+            }
+
+		}
+
+		/// <summary>
+		/// Returns every row, or an empty list when the table is empty.
+		/// </summary>
+		public static List<ObjetContact> getList()
+		{
+			List<ObjetContact> liste;
+
+			lock (Data.Connection)
+			{
+				liste = me.db.Table<ObjetContact>().Select(i => i).ToList<ObjetContact>();
+            }
+            return liste;
+        }
+
+        /// <summary>
+        /// Returns 0 for an empty table.
+        /// </summary>
+        public static int getCount()
+		{
+			System.Console.WriteLine("TABLE_NAME : " + TABLE_NAME);
+			string qs = "select COUNT(1) from " + TABLE_NAME;
+
+            lock (Data.Connection)
+            {
+                return me.db.ExecuteScalar<int>(qs);
+            }
+        }
+
+		/// <summary>
+		/// Inserts, or overwrites the row with the same _id. Returns the id the item carries.
+		/// </summary>
+		public static int save(ObjetContact item)
+		{
+            lock (Data.Connection)
+            {
+                me.db.InsertOrReplace(item);
+                return item.id_objetcontact;
+            }
+        }
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess;
+using Newtonsoft.Json;
+using System.Json;
+
+namespace DataAccess
+{
+	class TypePersonne_BD
+	{
+		private SQLite.SQLiteConnection db;
+        
+        public static TypePersonne_BD me;
+
+        public static string TABLE_NAME;
+        
+        static TypePersonne_BD(){
+            TABLE_NAME = "TypePersonne"; ;
+            me = new TypePersonne_BD();
+        }
+        
+        public TypePersonne_BD()
+		{
+			db = Data.Connection;
+		}
+		
+		/// <summary>
+		/// Ignores an error response and otherwise upserts every element of the array inside one
+		/// transaction.
+		/// </summary>
+		public static void SaveFromJson(JsonValue jsonDoc)
+		{
+            if (WS_SOLVEREN.WebService_Solveren.isOnError(jsonDoc)) return;
+            
+            List<TypePersonne> liste = new List<TypePersonne>();
+            TypePersonne noyau;
+            // A missing key leaves that property at its default, so an element with no id is saved
+            // with id 0.
+            foreach (JsonValue Value in jsonDoc)
+            {
+                noyau = new TypePersonne();
+                if (Value.ContainsKey("id_typepersonne")) noyau.id_typepersonne = (int)Value["id_typepersonne"];
+                if (Value.ContainsKey("libelle")) noyau.libelle = (string)Value["libelle"];
+                if (Value.ContainsKey("code")) noyau.code = (string)Value["code"];
+
+                
+                liste.Add(noyau);
+            }
+            
+            // All rows are parsed before the transaction opens, so a bad cast in parsing throws
+            // before anything is written.
+            me.db.BeginTransaction();
+
+            foreach (TypePersonne tmp in liste) {
+                Console.WriteLine("Save : "+tmp.id_typepersonne+" / "+tmp.code+" / "+tmp.libelle);
+                save(tmp);
+            }
+            me.db.Commit();
+		}
+		
+		/// <summary>
+		/// Returns null when no row has this _id.
+		/// </summary>
+		public static TypePersonne getById(int id)
+		{
+			string query = "select * from " + TABLE_NAME + " where _id = " + id;
+            
+            lock (Data.Connection)
+            {
+                IList<TypePersonne> list = me.db.Query<TypePersonne>(query);
+                if(list.Count == 0)
+                {
+                    return null;
+                }
+                else {
+                    return list.First();
+                }
+            }
+		}
+		
+        public static List<TypePersonne> getList()
+		{
+            lock (Data.Connection)
+            {
+                return me.db.Table<TypePersonne>().Select(i => i).ToList();
+            }
+		}
+		
+        public static int getCount()
+		{
+            Console.WriteLine("TABLE_NAME : "+TABLE_NAME);
+			string query = "select COUNT(1) from " + TABLE_NAME;
+            lock (Data.Connection)
+            {
+                return me.db.ExecuteScalar<int>(query);
+            }
+		}
+
+        /// <summary>
+        /// InsertOrReplace keys on _id, so a server id that already exists overwrites the local
+        /// row.
+        /// </summary>
+        public static int save(TypePersonne item)
+		{
+            lock (Data.Connection)
+            {
+                
+                me.db.InsertOrReplace(item);
+                
+                return item.id_typepersonne;
+            }
+		}
+    }
+}

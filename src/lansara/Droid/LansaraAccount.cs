@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Auth;
+namespace lansara.Droid
+{
+    public class LansaraAccount
+    {
+        public AccountStore account { get; set; }
+
+        public LansaraAccount()
+        {
+            // Xamarin.Auth account store, bound to the current Android context through
+            // Forms.Context.
+            account = AccountStore.Create(Forms.Context);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace lansara.Pages
+{
+    /// <summary>
+    /// Adds nothing to Image; a separate type that custom rendering can target.
+    /// </summary>
+    public class MyImage : Image
+    {
+    }
+}
