@@ -79,7 +79,7 @@ namespace DataAccess
 			{
 				return false;
 			}
-            System.Console.WriteLine(jsonDoc);
+            System.Console.WriteLine(jsonDoc.ToString());
             // Only a reply carrying id_utilisateur sets the current user; a success without it
             // still returns true.
             if(jsonDoc.ContainsKey("id_utilisateur")) {

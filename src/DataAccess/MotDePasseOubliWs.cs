@@ -43,7 +43,7 @@ namespace DataAccess
 
             JsonValue retour = await extWS.InterrogeSolverenWSMetier();
 
-            Console.WriteLine("URL : " + WebService_Solveren.URL_WEBSERVICE_EXODATA_LANSARA_METIER + " / Action : " + actionWs + " / resultat " + (retour != null ? retour.ToString() : "null"));
+            Console.WriteLine("URL : " + WebService_Solveren.URL_WEBSERVICE_DRAVERIA_LANSARA_METIER + " / Action : " + actionWs + " / resultat " + (retour != null ? retour.ToString() : "null"));
 
             return retour;
         }

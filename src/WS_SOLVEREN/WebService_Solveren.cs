@@ -14,7 +14,7 @@ namespace WS_SOLVEREN
 		/// Both endpoints share this base; requests are sent to it with the service name as the
 		/// relative resource.
 		/// </summary>
-		private static string URL_WEBSERVICE_DRAVERIA_LANSARA = "https://adherents.example/Adherent";
+		private static string URL_WEBSERVICE_DRAVERIA_LANSARA = Environment.GetEnvironmentVariable("LANSARA_WS_URL") ?? "https://adherents.example/Adherent";
 		public static string URL_WEBSERVICE_DRAVERIA_LANSARA_CLASSIQUE = URL_WEBSERVICE_DRAVERIA_LANSARA + "/callWS";
 		public static string URL_WEBSERVICE_DRAVERIA_LANSARA_METIER    = URL_WEBSERVICE_DRAVERIA_LANSARA + "/callWScrc";
 

@@ -95,8 +95,9 @@ namespace lansara.Droid
             _map?.AddMarker(marker);
         }
 
-        public void OnMapReady(GoogleMap googleMap)
+        protected override void OnMapReady(GoogleMap googleMap)
         {
+            base.OnMapReady(googleMap);
             _map = googleMap;
             _map.SetInfoWindowAdapter(this);
         }

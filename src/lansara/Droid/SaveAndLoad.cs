@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using Environment = System.Environment;
 
+[assembly: Xamarin.Forms.Dependency(typeof(lansara.Droid.SaveAndLoad))]
+
 namespace lansara.Droid
 {
     public class SaveAndLoad : ISaveAndLoad

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using lansara.DataAccess;
+using DataAccess;
 using lansara.Pages;
 
 namespace lansara.ORM

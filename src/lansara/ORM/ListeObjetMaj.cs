@@ -1,5 +1,5 @@
 using System;
-using lansara.DataAccess;
+using DataAccess;
 using System.Json;
 using System.Collections.Generic;
 

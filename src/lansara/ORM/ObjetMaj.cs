@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Json;
-using lansara.DataAccess;
+using DataAccess;
 using WS_SOLVEREN;
 
 namespace lansara.ORM

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 namespace lansara.Pages
 {
-    public partial class AvantAccueil : ContentPage
+    public partial class AvantAccueil : ContentPageMaj
     {
         private ImageMarketing MyImage { get; set; }
         private List<ObjetMaj> ListeObjets;
@@ -199,7 +199,7 @@ namespace lansara.Pages
         /// Called as each update object finishes; the terminal sync date is stored only once every
         /// object reports done.
         /// </summary>
-        public void terminate(int id, String status)
+        public override void terminate(int id, String status)
         {
             Console.WriteLine("Terminate : " + id + " § " + status);
 

@@ -1,4 +1,3 @@
-using DataAccess.Models;
 using System.Net.Http;
 using Xamarin.Forms;
 

@@ -9,6 +9,13 @@ namespace lansara.Pages
     {
         public string IdAhesion { get; set; }
         public string Action { get; set; }
+
+        public EnvoyerAttestation(string idAdhesion, string action)
+        {
+            InitializeComponent();
+            IdAhesion = idAdhesion;
+            Action = action;
+        }
         
         private void EntryMail_TextChanged(object sender, EventArgs e)
         {

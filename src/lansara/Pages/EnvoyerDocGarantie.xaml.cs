@@ -12,6 +12,12 @@ namespace lansara.Pages
     {
         private string CodeContrat { get; set; }
 
+        public EnvoyerDocGarantie(string codeContrat)
+        {
+            InitializeComponent();
+            CodeContrat = codeContrat;
+        }
+
         private void EntryMail_TextChanged(object sender, TextChangedEventArgs e)
         {
             // The send button is enabled only while the text is a well-formed address.

@@ -19,6 +19,16 @@ namespace lansara.Pages
         
         private Button BtnEnvoyer { get; }
 
+        public FicheAttestation(string idAdhesion, string action)
+        {
+            InitializeComponent();
+            IdAdhesion = idAdhesion;
+            Action = action;
+            BtnEnvoyer = new Button { Text = "Envoyer par mail" };
+            BtnEnvoyer.Clicked += BtnEnvoyerOnClicked;
+            PageAttestation.Children.Add(BtnEnvoyer);
+            TelechargerAttestation();
+        }
         
         private void BtnEnvoyerOnClicked(object sender, EventArgs eventArgs)
         {

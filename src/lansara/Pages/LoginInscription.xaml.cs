@@ -20,6 +20,26 @@ namespace lansara.Pages
 
         public LoginInscription() : this(-1) { }
 
+        public LoginInscription(int accountChangement)
+        {
+            InitializeComponent();
+            // The ClickCommand of the terms link is bound on the page itself.
+            BindingContext = this;
+            // -1 is the landing page with its two buttons; 1 to 4 are the internal pages.
+            pages = new Dictionary<int, StackLayout> { { -1, pageAccueil }, { 1, pageConnexion }, { 2, pageInscription }, { 3, pageInscriptionResultat }, { 4, pageMotDePasseOubli } };
+            masqueAllPagesExcept(accountChangement);
+            // The remembered member is prefilled, with the password setRememberMe kept in the
+            // account store under the hashed password, so OnAppearing signs in automatically.
+            Utilisateur user = TerminalRepo.isUserConnected() ? Utilisateur_BD.getUtilisateurConnecte() : null;
+            if (user != null && !String.IsNullOrEmpty(user.login))
+            {
+                login_login.Text = user.login;
+                foreach (var compte in new lansara.Droid.LansaraAccount().account.FindAccountsForService(user.password_hashed))
+                    login_password.Text = compte.Properties["Password"];
+                switchRememberMe.IsToggled = true;
+            }
+        }
+
         void SwitchInfoCGU_Toggled(object sender, ToggledEventArgs e)
         {
             // Registration is possible only once the terms switch is on.
@@ -216,7 +236,7 @@ namespace lansara.Pages
 
         private async void BtnOubliEnvoyer_OnClicked(object sender, EventArgs e)
         {
-            var oubliResult = await MotDePasseOubliWs.Push(new MotDePasse
+            var oubliResult = await MotDePasseOubliWs.Push(new DataAccess.MotDePasse
             {
                 Email = oubli_email.Text
             });

@@ -13,7 +13,6 @@ using Position = Xamarin.Forms.Maps.Position;
 
 namespace lansara.Pages
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("D:\\Dev\\lansara-mobile\\lansara-mobile\\lansara\\lansara\\Pages\\MoteurRechercherProfessionnel.xaml")]
     public partial class MoteurRechercherProfessionnel : global::Xamarin.Forms.ContentPage
     {
         private ProSantesRepository Repository;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using System.Json;
-using lansara.DataAccess;
+using DataAccess;
 
 namespace lansara.Pages
 {

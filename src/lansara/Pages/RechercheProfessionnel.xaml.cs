@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using lansara.Utils;
-using lansaraEntities;
 using CustomRenderer;
 using DataAccess;
 using RestSharp.Deserializers;

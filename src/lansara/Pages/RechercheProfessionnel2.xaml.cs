@@ -31,7 +31,6 @@ namespace lansara.Pages
         }
     }
 
-    [XamlFilePath("Pages/RechercheProfessionnel2.xaml")]
     public partial class RechercheProfessionnel2 : ContentPage
     {
         private Random myRandom;

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using lansara.DataAccess;
+using DataAccess;
 using lansara.ORM;
 using lansara.Pages;
-using lansara.Pages.Login;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace lansara.Pages {
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SplashScreen : ContentPage {
+    public partial class SplashScreen : ContentPageMaj {
         /// <summary>
         /// Filled only when the server's date differs from the stored one; otherwise it stays empty
         /// and the loop below does nothing.
@@ -80,7 +79,7 @@ namespace lansara.Pages {
         /// isTerminated(), so a partial update keeps the old date and triggers another update on
         /// the next start.
         /// </summary>
-        public void terminate(int id, string status)
+        public override void terminate(int id, string status)
         {
             if (status == "O.K." ) {}
             // On verifie que toutes les actions de mise à jour sont terminées.

@@ -1,12 +1,9 @@
-using lansara.DataAccess;
-using lansara.Forms;
-using lansara.Res.Text;
+using DataAccess;
 using lansara.Utils;
 using System;
 using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using static lansara.DataAccess.MotifAnnulationWs;
 
 namespace lansara.Pages
 {
@@ -15,6 +12,16 @@ namespace lansara.Pages
         private String CodeContrat { get; set; }
 
         private Button BtnEnvoyer { get; }
+
+        public VoirDocGarantie(string codeContrat)
+        {
+            InitializeComponent();
+            CodeContrat = codeContrat;
+            BtnEnvoyer = new Button { Text = "Envoyer par mail" };
+            BtnEnvoyer.Clicked += BtnEnvoyerOnClicked;
+            PageGarantie.Children.Add(BtnEnvoyer);
+            TelechargerGarantie();
+        }
 
         void BtnEnvoyerOnClicked(object sender, EventArgs e)
         {
