@@ -1,0 +1,110 @@
+using DataAccess;
+using lansara.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace lansara.Tests
+{
+    /// <summary>
+    /// Starts the app as the launcher does (MainActivity on the host's UI thread, against the
+    /// web-service stand-in) and plays a member's input through Xamarin.Forms' own entry points.
+    /// </summary>
+    public static class AppDriver
+    {
+        public const string MarieEmail = "marie.payet@example.re", MariePassword = "Soleil974!", MarieId = "7f3c9a1e52b84d0c";
+        public const string JeanLucNumero = "2031158", JeanLucPassword = "Volcan2025", JeanLucId = "c41d8e06a9f2473b";
+        static readonly object gate = new object();
+        static bool environmentReady;
+
+        /// <summary>The app's start: the personal folder under a fresh HOME, the service stand-in, then MainActivity.</summary>
+        public static void Start(bool signedOut = true)
+        {
+            lock (gate)
+            {
+                if (!environmentReady)
+                {
+                    var home = Path.Combine(Path.GetTempPath(), "lansara-tests-" + Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(home);
+                    Environment.SetEnvironmentVariable("HOME", home);
+                    Environment.SetEnvironmentVariable("LANSARA_WS_URL", Solveren.SolverenServer.Start());
+                    environmentReady = true;
+                }
+            }
+            if (signedOut && File.Exists(LansaraDatabase.DatabaseFilePath))
+                AndroidHost.Run(() =>
+                {
+                    Utilisateur_BD.disconnectAll();
+                    TerminalRepo.setUtilisateurCourant("");
+                    TerminalUtils.getTerminal().id_utilisateur_connecte = "";
+                });
+            lock (AndroidHost.Output) AndroidHost.Output.Clear();
+            AndroidHost.AlertAnswer = null;
+            AndroidHost.Launch(new lansara.Droid.MainActivity());
+            Assert.True(AndroidHost.WaitUntil(() => !(AndroidHost.CurrentPage is SplashScreen), 60000), "the splash screen stays");
+        }
+
+        /// <summary>Signs in from the landing page and continues from the news page to the home menu.</summary>
+        public static MenuAccueil SignIn(string login = MarieEmail, string password = MariePassword)
+        {
+            Start();
+            Tap("Se connecter");
+            WaitFor<LoginInscription>(p => p.FindByName<Entry>("login_login").IsVisible && p.Title == "Connexion");
+            On(p =>
+            {
+                p.FindByName<Entry>("login_login").Text = login;
+                p.FindByName<Entry>("login_password").Text = password;
+            });
+            Tap("btnConnexion");
+            WaitFor<AvantAccueil>(p => p.FindByName<StackLayout>("PageAction").IsVisible, 60000);
+            Tap("Accéder à mon espace");
+            return WaitFor<MenuAccueil>();
+        }
+
+        public static T WaitFor<T>(Func<T, bool> condition = null, int timeoutMs = 30000) where T : Page
+        {
+            Assert.True(AndroidHost.WaitUntil(() => AndroidHost.CurrentPage is T p && (condition == null || condition(p)), timeoutMs),
+                "expected " + typeof(T).Name + ", shown: " + AndroidHost.Run(() => AndroidHost.CurrentPage?.GetType().Name));
+            return AndroidHost.Run(() => (T)AndroidHost.CurrentPage);
+        }
+
+        public static void On(Action<Page> action) => AndroidHost.Run(() => action(AndroidHost.CurrentPage));
+        public static TResult On<TResult>(Func<Page, TResult> f) => AndroidHost.Run(() => f(AndroidHost.CurrentPage));
+
+        /// <summary>Taps the visible element of the shown page named so (x:Name) or reading so (button or label text).</summary>
+        public static void Tap(string nameOrText) => On(page =>
+        {
+            var element = page.FindByName<Element>(nameOrText) ?? Descendants(page).FirstOrDefault(e =>
+                (e is Button b && b.Text == nameOrText || e is Label l && l.Text == nameOrText) && Shown((VisualElement)e));
+            Assert.True(element != null, nameOrText + " is not on " + page.GetType().Name);
+            Tap(element);
+        });
+
+        public static void Tap(Element element)
+        {
+            if (element is Button button) { ((IButtonController)button).SendClicked(); return; }
+            for (var e = element; e != null; e = e.Parent)
+                if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                {
+                    tap.SendTapped(v);
+                    return;
+                }
+            Assert.Fail(element + " takes no tap");
+        }
+
+        static bool Shown(VisualElement e)
+        {
+            for (Element x = e; x != null; x = x.Parent)
+                if (x is VisualElement v && !v.IsVisible) return false;
+            return true;
+        }
+
+        public static IEnumerable<Element> Descendants(Element root) =>
+            ((IElementController)root).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        public static string[] Output()
+        {
+            lock (AndroidHost.Output) return AndroidHost.Output.ToArray();
+        }
+    }
+}
