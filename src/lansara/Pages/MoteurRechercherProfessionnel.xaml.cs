@@ -346,10 +346,10 @@ namespace lansara.Pages
         private void TapGestureRecognizerTelephone_OnTapped(object sender, EventArgs e)
         {
             DependencyService.Get<ISound>().PlayClickSound();
-            string p = (sender as Label).Text;
+            string p = (sender as Label).Text.Replace("Tel :", "");
             if (!string.IsNullOrEmpty(p))
             {
-                // A double tap dials whatever text the label shows, through a tel: URI.
+                // A double tap dials the label's number, without its "Tel :" prefix, through a tel: URI.
                 Device.OpenUri(new Uri($"tel:{p}"));
             }
         }
