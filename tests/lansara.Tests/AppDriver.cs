@@ -39,7 +39,7 @@ namespace lansara.Tests
                     TerminalUtils.getTerminal().id_utilisateur_connecte = "";
                 });
             lock (AndroidHost.Output) AndroidHost.Output.Clear();
-            AndroidHost.AlertAnswer = null;
+            AndroidHost.AlertAnswer = (title, message, accept, cancel) => accept != null;
             AndroidHost.Launch(new lansara.Droid.MainActivity());
             Assert.True(AndroidHost.WaitUntil(() => !(AndroidHost.CurrentPage is SplashScreen), 60000), "the splash screen stays");
         }
@@ -48,17 +48,36 @@ namespace lansara.Tests
         public static MenuAccueil SignIn(string login = MarieEmail, string password = MariePassword)
         {
             Start();
+            EnterCredentials(login, password);
+            NewsPage();
+            Tap("Accéder à mon espace");
+            return WaitFor<MenuAccueil>();
+        }
+
+        /// <summary>From the landing page: the sign-in form filled and sent.</summary>
+        public static void EnterCredentials(string login, string password, bool rememberMe = false)
+        {
             Tap("Se connecter");
             WaitFor<LoginInscription>(p => p.FindByName<Entry>("login_login").IsVisible && p.Title == "Connexion");
             On(p =>
             {
                 p.FindByName<Entry>("login_login").Text = login;
                 p.FindByName<Entry>("login_password").Text = password;
+                p.FindByName<Switch>("switchRememberMe").IsToggled = rememberMe;
             });
             Tap("btnConnexion");
-            WaitFor<AvantAccueil>(p => p.FindByName<StackLayout>("PageAction").IsVisible, 60000);
-            Tap("Accéder à mon espace");
-            return WaitFor<MenuAccueil>();
+        }
+
+        /// <summary>Waits for the news page once its updates are done, accepting the legal notices on the way when they come first.</summary>
+        public static AvantAccueil NewsPage()
+        {
+            Assert.True(AndroidHost.WaitUntil(() => AndroidHost.CurrentPage is AvantAccueil || AndroidHost.CurrentPage is MentionLegal, 60000));
+            if (On(p => p is MentionLegal))
+            {
+                WaitFor<MentionLegal>(p => p.FindByName<Button>("BtnAccpeter").IsEnabled);
+                Tap("BtnAccpeter");
+            }
+            return WaitFor<AvantAccueil>(p => p.FindByName<StackLayout>("PageAction").IsVisible, 60000);
         }
 
         public static T WaitFor<T>(Func<T, bool> condition = null, int timeoutMs = 30000) where T : Page

@@ -50,7 +50,8 @@ namespace lansara.Pages
             }
             else
             {
-                gotoPageAccueil();
+                // Posted, so that it comes after the caller's own change of MainPage to this page.
+                Device.BeginInvokeOnMainThread(gotoPageAccueil);
 
             }
 
@@ -59,8 +60,7 @@ namespace lansara.Pages
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            // Always true, so the sync always runs and the legal notices page is never reached
-            // from here.
+            // The legal notices are shown until the connected member has accepted them.
             if (AcceptMentionsLegales())
             {
                 // Sync runs off the UI thread; the loading panel is swapped for the actions on the
@@ -108,7 +108,7 @@ namespace lansara.Pages
 
         private bool AcceptMentionsLegales()
         {
-            bool result = true;
+            bool result = Utilisateur_BD.getUtilisateurConnecte().MentionsLegalesAccepte;
             return result;
         }
 
@@ -196,8 +196,8 @@ namespace lansara.Pages
         }
 
         /// <summary>
-        /// Called as each update object finishes; the terminal sync date is stored only once every
-        /// object reports done.
+        /// Called as each update object finishes. The member's date is saved by doMiseAJourUtilisateur;
+        /// the terminal's date is the reference data's, which only SplashScreen saves.
         /// </summary>
         public override void terminate(int id, String status)
         {
@@ -214,7 +214,7 @@ namespace lansara.Pages
             }
             if (tout_a_ete_traite)
             {
-                TerminalUtils.saveDateMiseAJourTerminal(date_mise_a_jour_courante);
+                Console.WriteLine("Maj UTilisateur : toutes les mises à jour ont répondu");
             }
         }
 
