@@ -61,13 +61,13 @@ namespace lansara.Pages
                     messages.Add(new MessageVisuel()
                     {
                         title = message.objet,
-                        date = message.date_envoi.Value.ToString("dd/MM/yyyy hh:mm"),
-                        date_message = message.date_envoi.Value.ToString("dd/MM/yyyy hh:mm"),
+                        date = message.date_envoi.Value.ToString("dd/MM/yyyy HH:mm"),
+                        date_message = message.date_envoi.Value.ToString("dd/MM/yyyy HH:mm"),
                         subtitle = message.message,
                         read = (message.non_lu == 0 ? true : false),
                         sujet_message = message.objet,
                         contenu_message = message.message,
-                        sujet_date_message = message.objet.Trim() + " " + string.Format("{0:dd/MM/yyyy hh:mm}", message.date_envoi.Value)
+                        sujet_date_message = message.objet.Trim() + " " + string.Format("{0:dd/MM/yyyy HH:mm}", message.date_envoi.Value)
                     });
 
                 }
