@@ -53,6 +53,7 @@ namespace lansara.Tests
             {
                 Assert.Equal(new object[] { "OBSEQUES", "CONFORT" }, new[] { 0, 1 }.Select(l => grille.GetCellValue(l, "contrat_code")));
                 Assert.Equal("PAYET Emma (Enfant),PAYET Lucas (Enfant),PAYET Thierry (Conjoint)", grille.GetCellValue(1, "beneficiaires"));
+                Assert.Equal("01/01/2019 00:00", grille.GetCellValue(1, "date"));
             });
             string pdf = Path.Combine(Dossier, "garanties_CONFORT.pdf");
             Taper(grille, 1);

@@ -45,7 +45,7 @@ namespace lansara.Pages
 					this.contrats.Add(new ContratVisuel
 					{
 						id_adhesion = ligne.id_adhesion.ToString(),
-						date = ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy hh:mm"),
+						date = ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy HH:mm"),
 						subtitle = ligne.libelle_nomcontrat + " / " +
 							ligne.libelle_typecontrat + " / " +
 							ligne.libelle_population + " / " +
