@@ -134,6 +134,16 @@ namespace lansara.Tests
             Assert.Equal(("Numéro d'adhérent inconnu : 9999999.", Color.Red), AndroidHost.Run(() => (texte.Text, texte.TextColor)));
             AppDriver.Tap("pageInscriptionResultatBoutonRetry");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageInscription").IsVisible && !p.FindByName<StackLayout>("pageInscriptionResultat").IsVisible);
+
+            // A member without an account, with an e-mail that another account already has.
+            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
+            Solveren.SolverenServer.Stop();
+            Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port));
+            saisie("noadherent", "2045590");
+            saisie("email", AppDriver.MarieEmail);
+            AppDriver.Tap("btnValiderInscription");
+            texte = Resultat(page);
+            Assert.Equal(("L'adresse e-mail " + AppDriver.MarieEmail + " est déjà utilisée par un autre compte.", Color.Red), AndroidHost.Run(() => (texte.Text, texte.TextColor)));
         }
 
         [Fact]
