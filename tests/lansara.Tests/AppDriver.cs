@@ -121,6 +121,20 @@ namespace lansara.Tests
         public static IEnumerable<Element> Descendants(Element root) =>
             ((IElementController)root).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
+        /// <summary>Runs the action with the web-service stand-in stopped, then starts it again on the same base URL, with its data as shipped.</summary>
+        public static void WithServiceDown(Action action)
+        {
+            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
+            Solveren.SolverenServer.Stop();
+            try { action(); }
+            finally { Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port)); }
+        }
+
+        public static string[] Mails()
+        {
+            lock (Solveren.SolverenServer.Mails) return Solveren.SolverenServer.Mails.ToArray();
+        }
+
         public static string[] Output()
         {
             lock (AndroidHost.Output) return AndroidHost.Output.ToArray();

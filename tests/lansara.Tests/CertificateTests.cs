@@ -40,8 +40,7 @@ namespace lansara.Tests
                 p.FindByName<Entry>("EntryMail").Text = "jl.attestation@example.fr";
             });
             Resultat(l => l.Text == "L'email a été correctement envoyé.");
-            lock (Solveren.SolverenServer.Mails)
-                Assert.Contains(Solveren.SolverenServer.Mails, m => m.StartsWith("To: jl.attestation@example.fr | Subject: Votre attestation d'adhésion LANSARA | Pièce jointe attestation_2031158_5201.pdf"));
+            Assert.Contains(AppDriver.Mails(), m => m.StartsWith("To: jl.attestation@example.fr | Subject: Votre attestation d'adhésion LANSARA | Pièce jointe attestation_2031158_5201.pdf"));
         }
 
         [Fact]

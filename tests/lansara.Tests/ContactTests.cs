@@ -1,6 +1,5 @@
 using DataAccess;
 using lansara.Pages;
-using Solveren;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -54,7 +53,7 @@ namespace lansara.Tests
                 page.FindByName<Editor>("EditorMessage").Text = "Bonjour, mon échéancier ?";
                 Assert.Equal("Nombre de caractères : 475 / 500", page.FindByName<Label>("LblMessageSize").Text);
             });
-            var mails = SolverenServer.Mails.Count;
+            var mails = AppDriver.Mails().Length;
             AppDriver.Tap("BtnEnvoyer");
             var resultat = Result(page, "PageNousEcrireResultatTexte");
             AndroidHost.Run(() =>
@@ -63,9 +62,9 @@ namespace lansara.Tests
                 Assert.Equal("", page.FindByName<Editor>("EditorMessage").Text);
                 Assert.Equal(-1, page.FindByName<Picker>("PickerObjetContact").SelectedIndex);
             });
-            Assert.Equal(mails + 1, SolverenServer.Mails.Count);
-            Assert.Contains("cotisations@lansara.example", SolverenServer.Mails.Last());
-            Assert.Contains("Bonjour, mon échéancier ?", SolverenServer.Mails.Last());
+            Assert.Equal(mails + 1, AppDriver.Mails().Length);
+            Assert.Contains("cotisations@lansara.example", AppDriver.Mails().Last());
+            Assert.Contains("Bonjour, mon échéancier ?", AppDriver.Mails().Last());
         }
 
         [Fact]
@@ -87,7 +86,7 @@ namespace lansara.Tests
                 editor.Text = "   ";
                 Assert.True(envoyer.IsEnabled);
             });
-            var mails = SolverenServer.Mails.Count;
+            var mails = AppDriver.Mails().Length;
             AppDriver.Tap("BtnEnvoyer");
             var resultat = Result(page, "PageNousEcrireResultatTexte");
             AndroidHost.Run(() =>
@@ -95,7 +94,7 @@ namespace lansara.Tests
                 Assert.Equal(("Le message est vide.", Color.Red), (resultat.Text, resultat.TextColor));
                 Assert.Equal(3, page.FindByName<Picker>("PickerObjetContact").SelectedIndex);
             });
-            Assert.Equal(mails, SolverenServer.Mails.Count);
+            Assert.Equal(mails, AppDriver.Mails().Length);
         }
 
         [Fact]
@@ -122,13 +121,13 @@ namespace lansara.Tests
                 page.FindByName<Picker>("PickerPlageHoraire").SelectedIndex = 2;
                 Assert.True(page.FindByName<Button>("btnRappeler").IsEnabled);
             });
-            var mails = SolverenServer.Mails.Count;
+            var mails = AppDriver.Mails().Length;
             AppDriver.Tap("btnRappeler");
             var resultat = Result(page, "PageDemandeRappelResultatTexte");
             AndroidHost.Run(() => Assert.Equal(("L'email a été correctement envoyé.", Color.Green), (resultat.Text, resultat.TextColor)));
-            Assert.Equal(mails + 1, SolverenServer.Mails.Count);
-            Assert.Contains("prestations@lansara.example", SolverenServer.Mails.Last());
-            Assert.Contains("au 0262214567, créneau 13h30-15h", SolverenServer.Mails.Last());
+            Assert.Equal(mails + 1, AppDriver.Mails().Length);
+            Assert.Contains("prestations@lansara.example", AppDriver.Mails().Last());
+            Assert.Contains("au 0262214567, créneau 13h30-15h", AppDriver.Mails().Last());
         }
 
         [Fact]
@@ -147,11 +146,11 @@ namespace lansara.Tests
                 numero.Text = " ";
                 Assert.True(page.FindByName<Button>("btnRappeler").IsEnabled);
             });
-            var mails = SolverenServer.Mails.Count;
+            var mails = AppDriver.Mails().Length;
             AppDriver.Tap("btnRappeler");
             var resultat = Result(page, "PageDemandeRappelResultatTexte");
             AndroidHost.Run(() => Assert.Equal(("Le numéro à rappeler est obligatoire.", Color.Red), (resultat.Text, resultat.TextColor)));
-            Assert.Equal(mails, SolverenServer.Mails.Count);
+            Assert.Equal(mails, AppDriver.Mails().Length);
         }
 
         static void OpenContact(string login = AppDriver.MarieEmail, string password = AppDriver.MariePassword)

@@ -43,8 +43,6 @@ namespace lansara.Tests
 
         static Label Resultat(Page p) => p.FindByName<Label>("LblEnvoiDocGarantieResulText");
 
-        static string[] Mails() { lock (Solveren.SolverenServer.Mails) return Solveren.SolverenServer.Mails.ToArray(); }
-
         [Fact]
         public void ContractsListedGuaranteePdfShownAndSent()
         {
@@ -64,7 +62,7 @@ namespace lansara.Tests
             AppDriver.On(p => p.FindByName<Entry>("EntryMail").Text = "marie.garanties@example.re");
             AppDriver.Tap("BtnEnvoyer");
             AppDriver.WaitFor<EnvoyerDocGarantie>(p => Resultat(p).Text == "L'email a été correctement envoyé.");
-            Assert.Contains(Mails(), m => m.StartsWith("To: marie.garanties@example.re | Subject: Vos garanties Lansara Santé Confort"));
+            Assert.Contains(AppDriver.Mails(), m => m.StartsWith("To: marie.garanties@example.re | Subject: Vos garanties Lansara Santé Confort"));
         }
 
         [Fact]
@@ -147,7 +145,7 @@ namespace lansara.Tests
             AppDriver.Tap("ImageMenuPassword");
             AppDriver.WaitFor<lansara.Pages.MotDePasse>();
             Assert.Contains("Alert Question? | Voulez-vous vraiment modifier votre mot de passe ?", AppDriver.Output());
-            Assert.Contains(Mails(), m => m.StartsWith("To: marie.payet@example.re | Subject: Modification de votre mot de passe"));
+            Assert.Contains(AppDriver.Mails(), m => m.StartsWith("To: marie.payet@example.re | Subject: Modification de votre mot de passe"));
             AppDriver.Tap("Retour à la connexion");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageConnexion").IsVisible);
             Assert.Equal("", AndroidHost.Run(() => TerminalUtils.getIdUtilisateurConnecte()));
@@ -157,12 +155,12 @@ namespace lansara.Tests
         public void PasswordChangeNotConfirmedOrRefused()
         {
             MonEspace();
-            int mails = Mails().Length;
+            int mails = AppDriver.Mails().Length;
             var accepter = AndroidHost.AlertAnswer;
             AndroidHost.AlertAnswer = (t, m, a, c) => false;
             AppDriver.Tap("ImageMenuPassword");
             Thread.Sleep(500);
-            Assert.Equal(mails, Mails().Length);
+            Assert.Equal(mails, AppDriver.Mails().Length);
             AndroidHost.AlertAnswer = accepter;
             try
             {

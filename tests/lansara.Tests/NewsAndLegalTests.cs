@@ -90,15 +90,12 @@ namespace lansara.Tests
         {
             AppDriver.Start();
             SeConnecter();
-            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
-            Solveren.SolverenServer.Stop();
-            try
+            AppDriver.WithServiceDown(() =>
             {
                 AppDriver.On(p => ((AvantAccueil)p).gotoPageMentionsLegales());
                 var page = AppDriver.WaitFor<MentionLegal>(p => p.FindByName<StackLayout>("PageAcceptMentionsLegales").IsVisible);
                 Assert.False(AndroidHost.Run(() => page.FindByName<Button>("BtnAccpeter").IsEnabled));
-            }
-            finally { Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port)); }
+            });
             AppDriver.Tap("Je refuse");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<Entry>("login_login").IsVisible);
             Assert.Contains("Alert Info ! | En refusant les mentions légales, vous ne pouvez utiliser l'application", AppDriver.Output());

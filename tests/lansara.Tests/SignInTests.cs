@@ -49,15 +49,12 @@ namespace lansara.Tests
             AppDriver.Start(signedOut: false);
             AppDriver.NewsPage();
 
-            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
-            Solveren.SolverenServer.Stop();
-            try
+            AppDriver.WithServiceDown(() =>
             {
                 AppDriver.Start(signedOut: false);
                 AppDriver.NewsPage();
                 Assert.True(AndroidHost.Run(() => TerminalUtils.getTerminal().ModeDeconnecte));
-            }
-            finally { Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port)); }
+            });
             Assert.DoesNotContain(AppDriver.Output(), l => l.StartsWith("Alert"));
 
             // Signed out through the app, the next start fills nothing in.
@@ -90,8 +87,7 @@ namespace lansara.Tests
                 Assert.Equal(Color.Green, texte.TextColor);
                 Assert.False(page.FindByName<Button>("pageInscriptionResultatBoutonRetry").IsVisible);
             });
-            lock (Solveren.SolverenServer.Mails)
-                Assert.Contains(Solveren.SolverenServer.Mails, m => m.StartsWith("To: sophie.grondin@example.re | Subject: Activation de votre compte"));
+            Assert.Contains(AppDriver.Mails(), m => m.StartsWith("To: sophie.grondin@example.re | Subject: Activation de votre compte"));
         }
 
         [Fact]
@@ -135,10 +131,9 @@ namespace lansara.Tests
             AppDriver.Tap("pageInscriptionResultatBoutonRetry");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageInscription").IsVisible && !p.FindByName<StackLayout>("pageInscriptionResultat").IsVisible);
 
-            // A member without an account, with an e-mail that another account already has.
-            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
-            Solveren.SolverenServer.Stop();
-            Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port));
+            // A member without an account (the service restarted with its data as shipped), with an
+            // e-mail that another account already has.
+            AppDriver.WithServiceDown(() => { });
             saisie("noadherent", "2045590");
             saisie("email", AppDriver.MarieEmail);
             AppDriver.Tap("btnValiderInscription");
@@ -170,8 +165,7 @@ namespace lansara.Tests
             AppDriver.Tap("BtnOubliEnvoyer");
             Assert.True(AndroidHost.WaitUntil(() => texte.Text == "Un e-mail pour réinitialiser votre mot de passe a été envoyé à " + AppDriver.MarieEmail + "." && texte.TextColor == Color.Green));
             Assert.False(AndroidHost.Run(() => page.FindByName<Entry>("oubli_email").IsVisible || page.FindByName<Button>("BtnOubliEnvoyer").IsVisible));
-            lock (Solveren.SolverenServer.Mails)
-                Assert.Contains(Solveren.SolverenServer.Mails, m => m.StartsWith("To: " + AppDriver.MarieEmail + " | Subject: Réinitialisation de votre mot de passe"));
+            Assert.Contains(AppDriver.Mails(), m => m.StartsWith("To: " + AppDriver.MarieEmail + " | Subject: Réinitialisation de votre mot de passe"));
             AppDriver.Tap("Se connecter");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageAccueil").IsVisible);
         }

@@ -43,20 +43,14 @@ namespace lansara.Tests
         public void WithTheServiceDownTheAppGoesOnToTheSignInPageDisconnected()
         {
             AppDriver.Start();
-            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
-            Solveren.SolverenServer.Stop();
-            try
+            AppDriver.WithServiceDown(() =>
             {
                 AndroidHost.Run(() => TerminalUtils.saveDateMiseAJourTerminal(TerminalUtils.DATE_MAJ_DEFAUT));
                 string sortie = CaptureConsole(() => AppDriver.Start());
                 AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageAccueil").IsVisible);
                 Assert.True(AndroidHost.Run(() => TerminalUtils.getTerminal().ModeDeconnecte));
                 Assert.DoesNotContain("La maj n° ", sortie);
-            }
-            finally
-            {
-                Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port));
-            }
+            });
             // Back online, the next start catches up the update it missed.
             AppDriver.Start();
             Assert.False(AndroidHost.Run(() => TerminalUtils.getTerminal().ModeDeconnecte));
