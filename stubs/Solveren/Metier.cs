@@ -36,6 +36,8 @@ namespace Solveren
                 case "DOInscription":
                     a = ParNumero(P("numAdherent"));
                     if (a == null) return Erreur("Numéro d'adhérent inconnu : " + P("numAdherent") + ".");
+                    if (!string.Equals(P("nom")?.Trim(), (string)a["personne"]["nom"], StringComparison.OrdinalIgnoreCase) || P("dateNaissance") != (string)a["personne"]["date_naissance"])
+                        return Erreur("Le nom ou la date de naissance ne correspond pas à l'adhérent n° " + P("numAdherent") + ".");
                     if (a["compte"] is JObject) return Erreur("Un compte existe déjà pour ce numéro d'adhérent.");
                     if (!EmailValide(P("email"))) return Erreur("Adresse e-mail invalide.");
                     if (ParEmail(P("email")) != null) return Erreur("L'adresse e-mail " + P("email") + " est déjà utilisée par un autre compte.");

@@ -74,9 +74,9 @@ namespace lansara.Tests
             var page = Inscription();
             AppDriver.On(p =>
             {
-                foreach (var (champ, valeur) in new[] { ("noadherent", "2045590"), ("nom", "GRONDIN"), ("email", "sophie.grondin@example.re"), ("password", "Cilaos2026"), ("password2", "Cilaos2026") })
+                foreach (var (champ, valeur) in new[] { ("noadherent", "2045590"), ("nom", " grondin "), ("email", "sophie.grondin@example.re"), ("password", "Cilaos2026"), ("password2", "Cilaos2026") })
                     p.FindByName<Entry>("inscription_" + champ).Text = valeur;
-                p.FindByName<DatePicker>("inscription_datenaissance").Date = new DateTime(1979, 11, 23);
+                p.FindByName<DatePicker>("inscription_datenaissance").Date = new DateTime(1990, 9, 30);
                 p.FindByName<Switch>("switchInfoCGU").IsToggled = true;
             });
             AppDriver.Tap("btnValiderInscription");
@@ -131,14 +131,27 @@ namespace lansara.Tests
             AppDriver.Tap("pageInscriptionResultatBoutonRetry");
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageInscription").IsVisible && !p.FindByName<StackLayout>("pageInscriptionResultat").IsVisible);
 
-            // A member without an account (the service restarted with its data as shipped), with an
-            // e-mail that another account already has.
+            // A member without an account (the service restarted with its data as shipped): another
+            // birth date, then another name, then an e-mail that another account already has.
             AppDriver.WithServiceDown(() => { });
             saisie("noadherent", "2045590");
             saisie("email", AppDriver.MarieEmail);
-            AppDriver.Tap("btnValiderInscription");
-            texte = Resultat(page);
-            Assert.Equal(("L'adresse e-mail " + AppDriver.MarieEmail + " est déjà utilisée par un autre compte.", Color.Red), AndroidHost.Run(() => (texte.Text, texte.TextColor)));
+            var refus = new (Action saisie, string message)[]
+            {
+                (() => { }, "Le nom ou la date de naissance ne correspond pas à l'adhérent n° 2045590."),
+                (() => AppDriver.On(p => { p.FindByName<DatePicker>("inscription_datenaissance").Date = new DateTime(1990, 9, 30); p.FindByName<Entry>("inscription_nom").Text = "GRONDIN-PAYET"; }), "Le nom ou la date de naissance ne correspond pas à l'adhérent n° 2045590."),
+                (() => saisie("nom", "GRONDIN"), "L'adresse e-mail " + AppDriver.MarieEmail + " est déjà utilisée par un autre compte."),
+            };
+            foreach (var (changement, message) in refus)
+            {
+                changement();
+                AppDriver.Tap("btnValiderInscription");
+                texte = Resultat(page);
+                Assert.Equal((message, Color.Red), AndroidHost.Run(() => (texte.Text, texte.TextColor)));
+                AppDriver.Tap("pageInscriptionResultatBoutonRetry");
+                AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageInscription").IsVisible);
+            }
+            Assert.DoesNotContain(AppDriver.Mails(), m => m.Contains("Activation"));
         }
 
         [Fact]
