@@ -129,7 +129,29 @@ namespace Android.Webkit
         public virtual void LoadUrl(string url)
         {
             Url = url;
-            AndroidHost.Print("LoadUrl " + url);
+            AndroidHost.Print("LoadUrl " + url + Fichiers(url));
+        }
+
+        // As on Android, file:///android_asset/<path> is <path> in the app's Assets folder (here the one beside the
+        // app's assembly); the page's file= parameter names the document it opens. Says whether each exists.
+        static string Fichiers(string url)
+        {
+            const string assets = "file:///android_asset/";
+            string texte = "", requete = url.Contains('?') ? url.Substring(url.IndexOf('?') + 1) : "";
+            if (url.StartsWith(assets))
+            {
+                string page = url.Substring(assets.Length, url.Length - assets.Length - (requete.Length > 0 ? requete.Length + 1 : 0));
+                page = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Xamarin.Forms.Application.Current.GetType().Assembly.Location), "Assets", System.Net.WebUtility.UrlDecode(page));
+                texte += " | page " + (System.IO.File.Exists(page) ? "found: " : "missing: ") + page;
+            }
+            foreach (string parametre in requete.Split('&'))
+                if (parametre.StartsWith("file="))
+                {
+                    string fichier = System.Net.WebUtility.UrlDecode(parametre.Substring("file=".Length));
+                    if (fichier.StartsWith("file://")) fichier = System.IO.Path.GetFullPath(fichier.Substring("file://".Length));
+                    texte += " | file " + (System.IO.File.Exists(fichier) ? "found: " : "missing: ") + fichier;
+                }
+            return texte;
         }
     }
 }

@@ -139,5 +139,9 @@ namespace lansara.Tests
         {
             lock (AndroidHost.Output) return AndroidHost.Output.ToArray();
         }
+
+        /// <summary>The line of the PDF viewer (pdf.js in the app's assets) opening this saved PDF, both found.</summary>
+        public static string PdfViewer(string pdf) => "LoadUrl file:///android_asset/pdfjs/web/viewer.html?file=file:///" + System.Net.WebUtility.UrlEncode(pdf)
+            + " | page found: " + Path.Combine(AppContext.BaseDirectory, "Assets", "pdfjs/web/viewer.html") + " | file found: " + pdf;
     }
 }

@@ -1,4 +1,3 @@
-using System.Net;
 using System.Reflection;
 using DataAccess;
 using lansara.Pages;
@@ -17,7 +16,7 @@ namespace lansara.Tests
             AppDriver.Tap("Mon attestation");
             string pdf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fichier);
             AppDriver.WaitFor<FicheAttestation>(p => p.FindByName<StackLayout>("PageAttestation").Children.OfType<CustomWebView>().Any(w => w.Uri == pdf));
-            Assert.Contains("LoadUrl file:///android_asset/pdfjs/web/viewer.html?file=file:///" + WebUtility.UrlEncode(pdf), AppDriver.Output());
+            Assert.Contains(AppDriver.PdfViewer(pdf), AppDriver.Output());
             AppDriver.Tap("Envoyer par mail");
             AppDriver.WaitFor<EnvoyerAttestation>();
             return File.ReadAllText(pdf, System.Text.Encoding.Latin1);

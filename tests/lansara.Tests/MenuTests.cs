@@ -62,9 +62,9 @@ namespace lansara.Tests
         static string Attestation(string idAdhesion)
         {
             string ligne = null;
-            Assert.True(AndroidHost.WaitUntil(() => (ligne = AppDriver.Output().LastOrDefault(l => l.StartsWith("LoadUrl ") && l.EndsWith("_" + idAdhesion + ".pdf"))) != null),
+            Assert.True(AndroidHost.WaitUntil(() => (ligne = AppDriver.Output().LastOrDefault(l => l.StartsWith("LoadUrl ") && l.Contains(" | file found: ") && l.EndsWith("_" + idAdhesion + ".pdf"))) != null),
                 "no certificate shown for contract " + idAdhesion);
-            return Uri.UnescapeDataString(ligne.Substring(ligne.IndexOf("file=file://") + "file=file://".Length));
+            return ligne.Substring(ligne.IndexOf(" | file found: ") + " | file found: ".Length);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Net;
 using DataAccess;
 using DevExpress.Mobile.DataGrid;
 using lansara.Pages;
@@ -57,7 +56,7 @@ namespace lansara.Tests
             Taper(grille, 1);
             Vue(pdf);
             Assert.Contains("Lansara Santé Confort", File.ReadAllText(pdf, System.Text.Encoding.Latin1));
-            Assert.Contains("LoadUrl file:///android_asset/pdfjs/web/viewer.html?file=file:///" + WebUtility.UrlEncode(pdf), AppDriver.Output());
+            Assert.Contains(AppDriver.PdfViewer(pdf), AppDriver.Output());
             Envoyer("marie.payet@example", p => !p.FindByName<Button>("BtnEnvoyer").IsEnabled);
             AppDriver.On(p => p.FindByName<Entry>("EntryMail").Text = "marie.garanties@example.re");
             AppDriver.Tap("BtnEnvoyer");
