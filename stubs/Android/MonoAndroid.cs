@@ -140,8 +140,8 @@ namespace Android.Webkit
             string texte = "", requete = url.Contains('?') ? url.Substring(url.IndexOf('?') + 1) : "";
             if (url.StartsWith(assets))
             {
-                string page = url.Substring(assets.Length, url.Length - assets.Length - (requete.Length > 0 ? requete.Length + 1 : 0));
-                page = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Xamarin.Forms.Application.Current.GetType().Assembly.Location), "Assets", System.Net.WebUtility.UrlDecode(page));
+                string page = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Xamarin.Forms.Application.Current.GetType().Assembly.Location),
+                    "Assets", System.Net.WebUtility.UrlDecode(url.Split('?')[0].Substring(assets.Length)));
                 texte += " | page " + (System.IO.File.Exists(page) ? "found: " : "missing: ") + page;
             }
             foreach (string parametre in requete.Split('&'))
