@@ -67,12 +67,24 @@ namespace DataAccess
 			}
 
 			// One transaction for the batch. If two entries share an id, the later one wins.
-			me.db.BeginTransaction();
-			foreach (Acte item in list)
+			lock (Data.Connection)
 			{
-				save(item);
+				me.db.BeginTransaction();
+				try
+				{
+					foreach (Acte item in list)
+					{
+						save(item);
+					}
+					me.db.Commit();
+				}
+				catch
+				{
+					// A failed row undoes the whole batch and ends the transaction.
+					me.db.Rollback();
+					throw;
+				}
 			}
-			me.db.Commit();
 		}
 
 		/// <summary>

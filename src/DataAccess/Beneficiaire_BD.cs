@@ -65,11 +65,10 @@ namespace DataAccess
 
             if (jsonDoc.ContainsKey("id_beneficiaire") == true)
             {
-                // Every "000" is removed before the number is read: "1000230" becomes "123" and
-                // gives 123. A text left with non-digits makes Convert.ToInt32 throw and stops the
-                // import.
+                // The id comes as text and is read as it is: "1000" gives 1000. A text with
+                // non-digits makes Convert.ToInt32 throw and stops the import.
                 string id_b = (string)jsonDoc["id_beneficiaire"];
-                element.id_beneficiaire = Convert.ToInt32(id_b.Replace("000", ""));
+                element.id_beneficiaire = Convert.ToInt32(id_b);
             }
            
             if (jsonDoc.ContainsKey("id_adhesion") == true)
@@ -138,14 +137,24 @@ namespace DataAccess
                 liste_elements.Add(elementlocal);
             }
 
-            me.db.BeginTransaction();
-
-            foreach (Beneficiaire i in liste_elements)
+            lock (Data.Connection)
             {
-                save(i);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (Beneficiaire i in liste_elements)
+                    {
+                        save(i);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-
-            me.db.Commit();
         }
 
         public static string Base64Decode(string base64EncodedData)
@@ -184,7 +193,7 @@ namespace DataAccess
 
             // Beneficiaries are joined to the person type on code to get its label; the LEFT JOIN
             // keeps beneficiaries with no match. The user id is a bound parameter.
-            string sql = "select " + Beneficiaire_BD.TABLE_NAME + "._id as id_beneficiaire, id_utilisateur, personne_id_personne, id_adhesion, population_id_population, enveloppe_id_enveloppe, nom , prenom, " + TABLE_NAME + ".libelle as libelle, " + TABLE_NAME + ".code as code , " + 
+            string sql = "select " + Beneficiaire_BD.TABLE_NAME + "._id, id_utilisateur, personne_id_personne, id_adhesion, population_id_population, enveloppe_id_enveloppe, nom , prenom, " + TABLE_NAME + ".libelle as libelle, " + TABLE_NAME + ".code as code , " + 
                 TypePersonne_BD.TABLE_NAME + ".libelle as libelle_typepersonne " +
                 " from " + Beneficiaire_BD.TABLE_NAME +
                 " LEFT JOIN " + TypePersonne_BD.TABLE_NAME +

@@ -244,24 +244,35 @@ namespace DataAccess
 				foreach (System.Json.JsonValue o in jsonDoc) 
 				{
                     item = Contrat_BD.jsonToObject(o, id_utilisateur);
-                    // A null from jsonToObject is added as well and will fail in save, leaving the
-                    // transaction open.
-                    retourlist.Add(item);
+                    // A null from jsonToObject (another member's contract) is not saved.
+                    if (item != null) retourlist.Add(item);
 				}
 			}
 			else
 			{
                 item = Contrat_BD.jsonToObject(jsonDoc, id_utilisateur);
-				retourlist.Add(item);
+				if (item != null) retourlist.Add(item);
 			}
 
-			me.db.BeginTransaction();
-			foreach (Contrat c in retourlist) 
+			lock (Data.Connection)
 			{
-				Console.WriteLine ("Save : " + c.id_adhesion.ToString() + " / " + c.typecontrat_id_typecontrat.ToString() + " / " + c.nomcontrat_id_nomcontrat.ToString());
-		        Contrat_BD.save(c);
-			}   
-			me.db.Commit();
+				me.db.BeginTransaction();
+				try
+				{
+					foreach (Contrat c in retourlist) 
+					{
+						Console.WriteLine ("Save : " + c.id_adhesion.ToString() + " / " + c.typecontrat_id_typecontrat.ToString() + " / " + c.nomcontrat_id_nomcontrat.ToString());
+				        Contrat_BD.save(c);
+					}   
+					me.db.Commit();
+				}
+				catch
+				{
+					// A failed row undoes the whole batch and ends the transaction.
+					me.db.Rollback();
+					throw;
+				}
+			}
 		}      
 
         public static string Base64Decode(string base64EncodedData) 

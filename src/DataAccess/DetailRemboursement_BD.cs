@@ -173,16 +173,26 @@ namespace DataAccess
                 liste_elements.Add(elementlocal);
             }
 
-            // One transaction for the whole batch, so many inserts do one commit; save takes the
-            // connection lock itself for each row.
-            me.db.BeginTransaction();
-
-            foreach (DetailRemboursement i in liste_elements)
+            // One transaction for the whole batch, so many inserts do one commit; it is held under the
+            // connection lock, which save takes again for each row.
+            lock (Data.Connection)
             {
-                save(i);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (DetailRemboursement i in liste_elements)
+                    {
+                        save(i);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-
-            me.db.Commit();
         }
 
         public static string Base64Decode(string base64EncodedData)
@@ -221,7 +231,7 @@ namespace DataAccess
 
             // The id is quoted because remboursement_id_remboursement holds text. The LEFT JOIN
             // keeps lines whose act has no match, with a null libelle_acte.
-            string sql = "select " + DetailRemboursement_BD.TABLE_NAME + "._id as id_detailremboursement, acte_id_acte, remboursement_id_remboursement, nom_beneficiaire, prenom_beneficiaire, date_debut_soins, date_fin_soins , ordre, rc, ro, rc_autre, montant_paye , " + Acte_BD.TABLE_NAME + ".libelle as libelle_acte " +
+            string sql = "select " + DetailRemboursement_BD.TABLE_NAME + "._id, acte_id_acte, remboursement_id_remboursement, nom_beneficiaire, prenom_beneficiaire, date_debut_soins, date_fin_soins , ordre, rc, ro, rc_autre, montant_paye , " + Acte_BD.TABLE_NAME + ".libelle as libelle_acte " +
                                        " from " + DetailRemboursement_BD.TABLE_NAME +
                                        " LEFT JOIN " + Acte_BD.TABLE_NAME +
                                        " ON ( " + Acte_BD.TABLE_NAME + "._id = acte_id_acte ) " +

@@ -92,13 +92,25 @@ namespace DataAccess
 
             // One-item list inside a transaction, so the code mirrors the other SaveFromJson
             // methods.
-            me.db.BeginTransaction();
-            foreach (ImageMarketing item in list)
+            lock (Data.Connection)
             {
-                System.Console.WriteLine("Save : " + item.id_imagemarketing + " / " + item.UrlComplete + " / " + item.DatePublication);
-                ImageMarketing_BD.save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (ImageMarketing item in list)
+                    {
+                        System.Console.WriteLine("Save : " + item.id_imagemarketing + " / " + item.UrlComplete + " / " + item.DatePublication);
+                        ImageMarketing_BD.save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
             return;
         }
         #region utils

@@ -67,13 +67,25 @@ namespace DataAccess
                 list.Add(jsonToObject(jsonDoc, id_utilisateur));
             }
 
-            me.db.BeginTransaction();
-            foreach (Message item in list)
+            lock (Data.Connection)
             {
-                System.Console.WriteLine("Save : " + item.id_message + " / " + item.objet);
-                Message_BD.save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (Message item in list)
+                    {
+                        System.Console.WriteLine("Save : " + item.id_message + " / " + item.objet);
+                        Message_BD.save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
         }
 
         /// <summary>

@@ -51,15 +51,27 @@ namespace DataAccess
                 liste.Add(parametre);
             }
 
-            // Same pattern as the other tables: Save locks per item, and the transaction wraps
-            // them all.
-            me.db.BeginTransaction();
-            foreach (ParametrageGeneral item in liste)
+            // Same pattern as the other tables: the transaction wraps them all under the connection
+            // lock, which Save takes again per item.
+            lock (Data.Connection)
             {
-                System.Console.WriteLine(string.Format("Save : {0} / {1} /{2}", item.IdParametrageGeneral,item.Code,item.Valeur));
-                Save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (ParametrageGeneral item in liste)
+                    {
+                        System.Console.WriteLine(string.Format("Save : {0} / {1} /{2}", item.IdParametrageGeneral,item.Code,item.Valeur));
+                        Save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
 
             return;
         }
@@ -116,7 +128,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Empty list when the setting is absent.
+        /// Empty list when the setting is absent or has no value.
         /// </summary>
         public static List<string> GetListPlageHoraireContact()
         {
@@ -128,11 +140,11 @@ namespace DataAccess
                     .Where(i => i.Code == "LISTE_PLAGE_HORAIRE_CONTACT_TELEPHONIQUE")
                     .FirstOrDefault();
 
-                if (parametreGeneral != null)
+                if (parametreGeneral != null && parametreGeneral.Valeur != null)
                 {
                     // Slots are separated by any run of whitespace. For example, "8h-12h  14h-18h"
-                    // gives ["8h-12h","14h-18h"]. A leading space yields an empty first entry, and
-                    // a null Valeur throws.
+                    // gives ["8h-12h","14h-18h"]. A leading space yields an empty first entry; a
+                    // setting stored without a value gives the empty list.
                     listeHoraireContact = System.Text.RegularExpressions.Regex.Split(parametreGeneral.Valeur, @"\s+").ToList();
                 }
 

@@ -102,17 +102,29 @@ namespace DataAccess
                 list.Add(o);
             }
 
-            // save() takes the lock on each item, but the transaction is not inside that lock. An
-            // exception before Commit leaves the transaction open.
-            me.db.BeginTransaction();
-            foreach (PersonnePrincipale item in list)
+            // The transaction is held under the connection lock, which save() takes again on each
+            // item; an exception before Commit rolls it back.
+            lock (Data.Connection)
             {
-                System.Console.WriteLine("Save : " + item.id_personne + " / " + item.nom + " / " + item.prenom);
-                // InsertOrReplace keys on id_personne (the _id column), so a record with the same
-                // id overwrites the stored row.
-                PersonnePrincipale_BD.save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (PersonnePrincipale item in list)
+                    {
+                        System.Console.WriteLine("Save : " + item.id_personne + " / " + item.nom + " / " + item.prenom);
+                        // InsertOrReplace keys on id_personne (the _id column), so a record with the same
+                        // id overwrites the stored row.
+                        PersonnePrincipale_BD.save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
 
             return;
         }

@@ -154,15 +154,27 @@ namespace DataAccess
                 list.Add(obj);
             }
 
-            // This transaction can cover thousands of rows; each save still takes and releases the
-            // lock.
-            me.db.BeginTransaction();
-            foreach (ProSante item in list)
+            // This transaction can cover thousands of rows and holds the connection lock throughout;
+            // each save takes it again.
+            lock (Data.Connection)
             {
-                System.Console.WriteLine("Save : " + item.idprosante);
-                ProSante_BD.save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (ProSante item in list)
+                    {
+                        System.Console.WriteLine("Save : " + item.idprosante);
+                        ProSante_BD.save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
 
             return;
         }

@@ -79,13 +79,25 @@ namespace DataAccess
                 list.Add(jsonToObject(jsonDoc, id_utilisateur));
             }
 
-            me.db.BeginTransaction();
-            foreach (Reglement item in list)
+            lock (Data.Connection)
             {
-                System.Console.WriteLine("Save : " + item.id_reglement + " / " + item.date_reglement_s);
-                Reglement_BD.save(item);
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (Reglement item in list)
+                    {
+                        System.Console.WriteLine("Save : " + item.id_reglement + " / " + item.date_reglement_s);
+                        Reglement_BD.save(item);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
         }
 
         /// <summary>

@@ -65,14 +65,26 @@ namespace DataAccess
 
 			// The whole batch is written in one transaction. If two entries share an id, the later
 			// one wins.
-			me.db.BeginTransaction();
-			foreach (SituationFamiliale item in list)
+			lock (Data.Connection)
 			{
-				// This table has no code column, so the middle slot of the log line stays blank.
-				System.Console.WriteLine("Save : " + item.id_situationfamiliale + " / " + "" + " / " + item.libelle);
-				save(item);
+				me.db.BeginTransaction();
+				try
+				{
+					foreach (SituationFamiliale item in list)
+					{
+						// This table has no code column, so the middle slot of the log line stays blank.
+						System.Console.WriteLine("Save : " + item.id_situationfamiliale + " / " + "" + " / " + item.libelle);
+						save(item);
+					}
+					me.db.Commit();
+				}
+				catch
+				{
+					// A failed row undoes the whole batch and ends the transaction.
+					me.db.Rollback();
+					throw;
+				}
 			}
-			me.db.Commit();
 		}
 
 		/// <summary>

@@ -50,13 +50,24 @@ namespace DataAccess
             
             // All rows are parsed before the transaction opens, so a bad cast in parsing throws
             // before anything is written.
-            me.db.BeginTransaction();
-
-            foreach (Specialite tmp in liste) {
-                Console.WriteLine("Save : "+tmp.id_specialite+" / "+tmp.code+" / "+tmp.libelle);
-                save(tmp);
+            lock (Data.Connection)
+            {
+                me.db.BeginTransaction();
+                try
+                {
+                    foreach (Specialite tmp in liste) {
+                        Console.WriteLine("Save : "+tmp.id_specialite+" / "+tmp.code+" / "+tmp.libelle);
+                        save(tmp);
+                    }
+                    me.db.Commit();
+                }
+                catch
+                {
+                    // A failed row undoes the whole batch and ends the transaction.
+                    me.db.Rollback();
+                    throw;
+                }
             }
-            me.db.Commit();
 		}
 		
 		public static Specialite getById(int id)

@@ -62,7 +62,8 @@ namespace DataAccess
                     return item.ID;
                 }
                 else {
-                    return me.db.Insert(item);
+                    me.db.Insert(item);
+                    return item.ID;
                 }
             }
         }
@@ -104,7 +105,8 @@ namespace DataAccess
 
         /// <summary>
         /// With remember on, stores a new salted hash and the email, or the member number when the
-        /// email is empty, as login; with it off, clears both.
+        /// email is empty, as login; with it off, clears both. The clear password kept in the
+        /// account store under the previous hash is removed either way.
         /// </summary>
         public static void setRememberMe(bool remember, Connexion co)
         {
@@ -115,6 +117,12 @@ namespace DataAccess
             Utilisateur util = Utilisateur_BD.getByIdUtilisateur(terminal.id_utilisateur_connecte);
             if (util != null)
             {
+                if (!String.IsNullOrEmpty(util.password_hashed))
+                {
+                    Xamarin.Auth.AccountStore store = (new lansara.Droid.LansaraAccount()).account;
+                    foreach (Xamarin.Auth.Account ancien in store.FindAccountsForService(util.password_hashed))
+                        store.Delete(ancien, util.password_hashed);
+                }
                 util.only_connected_user = (remember) ? 1 : 0;
                 util.password_hashed = (remember) ? Utilisateur_BD.getHashedPassword(co.password) : "";
                 util.login = (remember) ? (!(String.IsNullOrEmpty(co.email)) ? co.email : ((!String.IsNullOrEmpty(co.numAdherent)) ? co.numAdherent : "")) : "";

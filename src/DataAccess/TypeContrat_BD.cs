@@ -66,13 +66,25 @@ namespace DataAccess
 
 			// The whole batch is written in one transaction. If two entries share an id, the later
 			// one wins.
-			me.db.BeginTransaction();
-			foreach (TypeContrat item in list)
+			lock (Data.Connection)
 			{
-				System.Console.WriteLine("Save : " + item.id_typecontrat + " / " + item.code + " / " + item.libelle);
-				save(item);
+				me.db.BeginTransaction();
+				try
+				{
+					foreach (TypeContrat item in list)
+					{
+						System.Console.WriteLine("Save : " + item.id_typecontrat + " / " + item.code + " / " + item.libelle);
+						save(item);
+					}
+					me.db.Commit();
+				}
+				catch
+				{
+					// A failed row undoes the whole batch and ends the transaction.
+					me.db.Rollback();
+					throw;
+				}
 			}
-			me.db.Commit();
 		}
 
 		/// <summary>

@@ -146,7 +146,8 @@ namespace DataAccess
                 }
                 else {
                     if (item.id_utilisateur == "") return 0;
-                    return me.db.Insert(item);
+                    me.db.Insert(item);
+                    return item.ID;
                 }
             }
         }

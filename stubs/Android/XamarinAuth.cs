@@ -34,6 +34,13 @@ namespace Xamarin.Auth
             File.WriteAllText(file, JsonSerializer.Serialize(entries));
         }
 
+        public void Delete(Account account, string serviceId)
+        {
+            var entries = Load();
+            entries.RemoveAll(e => e.ServiceId == serviceId && e.Username == account.Username);
+            File.WriteAllText(file, JsonSerializer.Serialize(entries));
+        }
+
         List<Entry> Load() => File.Exists(file) ? JsonSerializer.Deserialize<List<Entry>>(File.ReadAllText(file)) : new List<Entry>();
 
         static Account ToAccount(Entry e)

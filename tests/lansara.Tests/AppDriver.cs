@@ -130,6 +130,33 @@ namespace lansara.Tests
             finally { Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port)); }
         }
 
+        /// <summary>Runs the action with the web-service stand-in stopped as soon as the console shows a line starting so, as a connection lost midway;
+        /// then starts it again on the same base URL, with its data as shipped. Gives what the console showed.</summary>
+        public static string WithServiceCutAt(string line, Action action)
+        {
+            string url = Environment.GetEnvironmentVariable("LANSARA_WS_URL");
+            var (previous, console) = (Console.Out, new CutAt(line));
+            Console.SetOut(TextWriter.Synchronized(console));
+            try { action(); }
+            finally
+            {
+                Console.SetOut(previous);
+                Assert.Equal(url, Solveren.SolverenServer.Start(new Uri(url).Port));
+            }
+            return console.ToString();
+        }
+
+        class CutAt : StringWriter
+        {
+            readonly string line;
+            public CutAt(string line) { this.line = line; }
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (value != null && value.StartsWith(line)) Solveren.SolverenServer.Stop();
+            }
+        }
+
         public static string[] Mails()
         {
             lock (Solveren.SolverenServer.Mails) return Solveren.SolverenServer.Mails.ToArray();

@@ -65,6 +65,48 @@ namespace lansara.Tests
         }
 
         [Fact]
+        public void AContractWithoutStartDateIsListedWithAnEmptyDate()
+        {
+            AppDriver.SignIn();
+            var debut = AndroidHost.Run(() => { var c = Contrat_BD.getById(5101); var d = c.date_debut_contrat; c.date_debut_contrat = null; Contrat_BD.save(c); return d; });
+            try
+            {
+                MonEspace(null);
+                var grille = Contrats(null);
+                Assert.Equal(("CONFORT", ""), AndroidHost.Run(() => (grille.GetCellValue(1, "contrat_code"), grille.GetCellValue(1, "date"))));
+            }
+            finally { AndroidHost.Run(() => { var c = Contrat_BD.getById(5101); c.date_debut_contrat = debut; Contrat_BD.save(c); }); }
+        }
+
+        [Fact]
+        public void ImportKeepsBeneficiaryIdsAsSentAndSkipsAContractOfAnotherMember()
+        {
+            AppDriver.Start();
+            const string m = "import-membre";
+            try
+            {
+                var (beneficiaires, contrat, autre, transaction) = AndroidHost.Run(() =>
+                {
+                    Beneficiaire_BD.SaveFromJson(System.Json.JsonValue.Parse("[{\"id_beneficiaire\": \"1000\", \"id_adhesion\": 990001}, {\"id_beneficiaire\": \"1\", \"id_adhesion\": 990001}]"), m);
+                    Contrat_BD.SaveFromJson(System.Json.JsonValue.Parse("[{\"id_crypte\": \"autre-membre\", \"id_adhesion\": 990002}, {\"id_crypte\": \"" + m + "\", \"id_adhesion\": 990001}]"), m);
+                    return (Beneficiaire_BD.getListeBeneficiaires(m).Select(b => b.id_beneficiaire).OrderBy(i => i).ToList(), Contrat_BD.getById(990001), Contrat_BD.getById(990002), Data.Connection.IsInTransaction);
+                });
+                Assert.Equal(new[] { 1, 1000 }, beneficiaires);
+                Assert.Equal((m, (Contrat)null, false), (contrat.id_utilisateur, autre, transaction));
+            }
+            finally
+            {
+                AndroidHost.Run(() =>
+                {
+                    lock (Data.Connection)
+                    {
+                        Data.Connection.Delete<Beneficiaire>(1); Data.Connection.Delete<Beneficiaire>(1000); Data.Connection.Delete<Contrat>(990001);
+                    }
+                });
+            }
+        }
+
+        [Fact]
         public void GuaranteeWithoutPdfShowsInfoAndUrlSendRefusedInRed()
         {
             Taper(Contrats(), 0);

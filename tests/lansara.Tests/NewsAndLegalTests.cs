@@ -48,6 +48,20 @@ namespace lansara.Tests
         }
 
         [Fact]
+        public void AMemberUpdateCutOffMidwayReportsTheFailuresAndKeepsTheMembersDateForTheNextOne()
+        {
+            AppDriver.Start();
+            AndroidHost.Run(() =>
+            {
+                var membre = Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId);
+                if (membre != null) { membre.date_derniere_maj = new DateTime(2016, 1, 1); Utilisateur_BD.save(membre); }
+            });
+            string sortie = AppDriver.WithServiceCutAt("Mise à jour : ListeContrats / Avant", () => SeConnecter());
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => "Terminate : " + i + " § " + (i < 2 ? "O.K." : "nok")), sortie.Split('\n').Where(l => l.StartsWith("Terminate : ")).Select(l => l.TrimEnd()));
+            Assert.Equal(TerminalUtils.DATE_MAJ_DEFAUT, AndroidHost.Run(() => TerminalUtils.getStringDateDerniereMajUtilisateur(AppDriver.MarieId)));
+        }
+
+        [Fact]
         public void WithoutAMarketingImageTheMenuOpensAtOnce()
         {
             AppDriver.SignIn(); // the legal notices accepted

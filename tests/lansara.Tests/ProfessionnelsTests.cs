@@ -77,16 +77,13 @@ namespace lansara.Tests
         }
 
         [Fact]
-        public void WithoutAPositionAroundMeKeepsTheListAndDisconnectedItIsHidden()
+        public void WithoutAPositionAroundMeCannotBeSwitchedOnAndDisconnectedItIsHidden()
         {
             WithPosition(null, () =>
             {
                 Open();
                 Pick("PickerSpecialites", "Opticien");
-                AroundMe(true);
-                Assert.Equal("", Text("LabelTextAutourDeMoi"));
-                Assert.Equal(new[] { 104, 110, 114, 121 }, Ids());
-                AroundMe(false);
+                Assert.False(AppDriver.On(p => p.FindByName<Switch>("SwitchAroundMe").IsEnabled));
                 Assert.Equal(new[] { 104, 110, 114, 121 }, Ids());
                 Assert.True(AppDriver.On(p => p.FindByName<StackLayout>("PageAutourDeMoi").IsVisible && p.FindByName<Button>("BtnVisualiserCarte").IsVisible));
                 AppDriver.On(p => p.Navigation.PopAsync(false));
@@ -128,7 +125,41 @@ namespace lansara.Tests
                     map.CustomPins.Single(c => c.Pin.Position.Latitude == -20.8795).Pin.SendMarkerClick();
                     Assert.Equal("Dr FONTAINE Gérard. Chirurgien-dentiste", Assert.Single(Listed(p)).display);
                 });
+
+                // Shown again (back from a page above it), the map groups each professional once.
+                AppDriver.On(p => p.Navigation.PushAsync(new ContentPage(), false));
+                AppDriver.On(p => p.Navigation.PopAsync(false));
+                var carte = AppDriver.WaitFor<RechercheProfessionnel>().FindByName<CustomMap>("RechercheMap");
+                Assert.True(AndroidHost.WaitUntil(() => carte.CustomPins.Count == 8));
+                AppDriver.On(p =>
+                {
+                    Assert.Equal(carte.CustomPins.Take(4).Select(c => (c.Pin.Label, c.type)), carte.CustomPins.Skip(4).Select(c => (c.Pin.Label, c.type)));
+                    carte.CustomPins.Last(c => c.type == 3).Pin.SendMarkerClick();
+                    Assert.Equal(3, Listed(p).Count);
+                });
             });
+        }
+
+        [Fact]
+        public void AProfessionalWithANonNumericLatitudeGetsNoPinAndCentresTheMapOnLatitudeZero()
+        {
+            var fontaine = AndroidHost.Run(() => ProSante_BD.getList().Single(ps => ps.nom == "FONTAINE"));
+            string latitude = fontaine.latitude;
+            AndroidHost.Run(() => { fontaine.latitude = "n/a"; ProSante_BD.save(fontaine); });
+            try
+            {
+                WithPosition(SaintDenis, () =>
+                {
+                    Open();
+                    Pick("PickerCommune", "Saint-Denis");
+                    AppDriver.On(p => { Grid(p).TapCell(3, "Adresse"); AppDriver.Tap(p.FindByName<Button>("BtnVisualiserCarte")); });
+                    var carte = AppDriver.WaitFor<RechercheProfessionnel>().FindByName<CustomMap>("RechercheMap");
+                    Assert.True(AndroidHost.WaitUntil(() => AppDriver.Output().Count(l => l.StartsWith("Marker ")) == 3));
+                    Assert.Equal((0, 55.4489), AndroidHost.Run(() => (carte.VisibleRegion.Center.Latitude, carte.VisibleRegion.Center.Longitude)));
+                    Assert.DoesNotContain(AppDriver.Output(), l => l.StartsWith("Exception"));
+                });
+            }
+            finally { AndroidHost.Run(() => { fontaine.latitude = latitude; ProSante_BD.save(fontaine); }); }
         }
 
         static void Open()

@@ -15,7 +15,8 @@ namespace lansara.Tests
         public void TheReimbursementsOfTheRollingYearAreNumberedByMonthMarkedReadAndARowOpensItsDetail()
         {
             AppDriver.SignIn();
-            AndroidHost.Run(() => { var r = Remboursement_BD.GetListeRemboursementsAnneeGlissante(AppDriver.MarieId)[0]; r.non_lu = 1; Remboursement_BD.save(r); });
+            // Only the newest is unread.
+            AndroidHost.Run(() => { foreach (var r in Remboursement_BD.GetListeRemboursementsAnneeGlissante(AppDriver.MarieId)) { r.non_lu = r.id_remboursement == 6101 ? 1 : 0; Remboursement_BD.save(r); } });
             AppDriver.Tap("Mes remboursements");
             var page = AppDriver.WaitFor<Remboursements>();
             var grille = AndroidHost.Run(() => AppDriver.Descendants(page).OfType<GridControl>().Single());
@@ -31,6 +32,8 @@ namespace lansara.Tests
                 if (i > 0 && date.Month != DateTime.ParseExact(lignes[i - 1].date, "dd/MM/yyyy", null).Month) n++;
                 Assert.Equal(n + " - " + date.ToString("MMMM-yyyy"), lignes[i].periode);
             }
+            // Shown unread this once, then stored as read.
+            Assert.Equal(new[] { false }.Concat(Enumerable.Repeat(true, 7)), lignes.Select(l => l.read));
             Assert.All(AndroidHost.Run(() => Remboursement_BD.GetListeRemboursementsAnneeGlissante(AppDriver.MarieId)), r => Assert.Equal(0, r.non_lu));
             Assert.Equal(Color.FromHex("#45B4E9"), ThemeManager.Theme.HeaderCustomizer.BackgroundColor);
 
@@ -43,6 +46,7 @@ namespace lansara.Tests
             string s = DateTime.Today.AddDays(-25).ToString("dd/MM/yyyy"), f = "{0} €|{1} €|{2} €";
             Assert.Equal(new[] { $"Monture|PAYET Marie|{s}|{s}|" + string.Format(f, 180, 99.95, 0.05), $"Verres|PAYET Marie|{s}|{s}|" + string.Format(f, 240, 149.91, 0.09) },
                 Detail(detail));
+            Assert.Equal(new[] { 61021, 61022 }, AndroidHost.Run(() => DetailRemboursement_BD.getListeDetailRemboursements(6102).Select(d => d.id_detailremboursement)));
 
             // Back on the list, a tap opens the tapped row's detail again.
             AppDriver.On(p => p.Navigation.PopAsync(false));

@@ -66,6 +66,17 @@ namespace lansara.Tests
             AppDriver.WaitFor<LoginInscription>();
             AppDriver.Start(signedOut: false);
             AppDriver.WaitFor<LoginInscription>(p => p.FindByName<StackLayout>("pageAccueil").IsVisible && p.FindByName<Entry>("login_login").Text == null);
+
+            // Signed in again with "remember me" off, the account store keeps no clear password.
+            string hash = AndroidHost.Run(() => Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId).password_hashed);
+            Assert.Single(AndroidHost.Run(() => new lansara.Droid.LansaraAccount().account.FindAccountsForService(hash)));
+            AppDriver.EnterCredentials(AppDriver.MarieEmail, AppDriver.MariePassword, false);
+            AppDriver.NewsPage();
+            AndroidHost.Run(() =>
+            {
+                Assert.Equal("", Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId).password_hashed);
+                Assert.Empty(new lansara.Droid.LansaraAccount().account.FindAccountsForService(hash));
+            });
         }
 
         [Fact]
@@ -168,6 +179,8 @@ namespace lansara.Tests
                 return p.FindByName<Button>("BtnOubliEnvoyer").IsEnabled;
             });
             Assert.False(envoiPossible("marie.payet@example") || envoiPossible("marie payet@example.re"));
+            // A top-level domain of more than four letters is valid too.
+            Assert.True(envoiPossible("marie.payet@lansara.mutuelle"));
             Assert.True(envoiPossible("inconnu@example.re"));
             AppDriver.Tap("BtnOubliEnvoyer");
             var texte = page.FindByName<Label>("PageMotDePasseOubliResultTexte");

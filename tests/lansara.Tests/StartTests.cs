@@ -57,6 +57,27 @@ namespace lansara.Tests
             Assert.NotEqual(TerminalUtils.DATE_MAJ_DEFAUT, AndroidHost.Run(() => TerminalUtils.getStringDateDerniereMaj()));
         }
 
+        [Fact]
+        public void AFirstStartCutOffDuringItsUpdatesReportsTheFailuresStaysOnTheSplashScreenAndTheNextStartUpdatesAgain()
+        {
+            AppDriver.Start();
+            AndroidHost.Run(() => TerminalUtils.saveDateMiseAJourTerminal(TerminalUtils.DATE_MAJ_DEFAUT));
+            string sortie = AppDriver.WithServiceCutAt("Mise à jour : NomContrat / Avant", () =>
+            {
+                lock (AndroidHost.Output) AndroidHost.Output.Clear();
+                AndroidHost.Launch(new lansara.Droid.MainActivity());
+                Assert.True(AndroidHost.WaitUntil(() => AppDriver.Output().Contains("Exception Exception: Erreur lors d'une mise à jour obligatoire de l'application."), 60000));
+            });
+            var rapports = sortie.Split('\n').Where(l => l.StartsWith("La maj n° ")).Select(l => l.TrimEnd()).ToList();
+            Assert.Equal(Enumerable.Range(0, 16).Select(i => "La maj n° " + i + " s'est terminée avec le statut " + (i == 0 ? "O.K." : "nok")), rapports);
+            Assert.IsType<SplashScreen>(AndroidHost.CurrentPage);
+            Assert.Equal(TerminalUtils.DATE_MAJ_DEFAUT, AndroidHost.Run(() => TerminalUtils.getStringDateDerniereMaj()));
+
+            // Back online, the next start updates again and goes on.
+            AppDriver.Start();
+            Assert.NotEqual(TerminalUtils.DATE_MAJ_DEFAUT, AndroidHost.Run(() => TerminalUtils.getStringDateDerniereMaj()));
+        }
+
         static string CaptureConsole(Action action)
         {
             var previous = Console.Out;

@@ -66,12 +66,12 @@ namespace lansara.ORM
 		}
 
         /// <summary>
-        /// Status is always set to OK before the caller is notified, so the report carries OK even
-        /// when the request fell back to the error JSON; caller must be non-null here.
+        /// Status is set to OK before the caller is notified, unless the request fell back to the
+        /// error JSON, which reports the error; caller must be non-null here.
         /// </summary>
         protected void terminate()
         {
-            this.status = STATUS_OK;
+            if (this.status != STATUS_ERROR) this.status = STATUS_OK;
             this.caller.terminate(tableau_id, status);
         }
 
@@ -106,8 +106,8 @@ namespace lansara.ORM
         }
         
         /// <summary>
-        /// Never returns null: a null reply or any exception gives the error JSON instead, so
-        /// callers can pass the result straight to SaveFromJson.
+        /// Never returns null: a null reply or any exception gives the error JSON instead and puts
+        /// the job in error, so callers can pass the result straight to SaveFromJson.
         /// </summary>
         public async System.Threading.Tasks.Task<JsonValue> CallWSGenerique(string ActionWS, bool is_ws_metier = false, Dictionary<string, string> param = null) 
         {
@@ -143,6 +143,7 @@ namespace lansara.ORM
                     if (retourWS == null)
                     {
                         System.Console.WriteLine("Action :"+ActionWS+" / resultat : NULL");
+                        this.status = STATUS_ERROR;
                         return ObjetMaj.generateErrorJson();
                     }
                     else 
@@ -159,6 +160,7 @@ namespace lansara.ORM
                 System.Console.WriteLine(e.StackTrace.ToString()); 
             }
 
+            this.status = STATUS_ERROR;
             return ObjetMaj.generateErrorJson();
         }
     }

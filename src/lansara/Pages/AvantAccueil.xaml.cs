@@ -64,7 +64,8 @@ namespace lansara.Pages
             if (AcceptMentionsLegales())
             {
                 // Sync runs off the UI thread; the loading panel is swapped for the actions on the
-                // main thread once it finishes.
+                // main thread once it finishes. Unwrap awaits the sync itself, so its error comes
+                // back here.
                 await Task.Factory.StartNew(async () =>
                 {
                     Console.WriteLine("**********************");
@@ -84,7 +85,7 @@ namespace lansara.Pages
 
                     });
 
-                });
+                }).Unwrap();
             }
             else
             {
@@ -124,7 +125,7 @@ namespace lansara.Pages
             int erreur = 0;
             date_mise_a_jour_courante = await TerminalUtils.getDateMiseAJourUtilisateur(id_utilisateur);
             // No stored sync date means the first sync, which is marked as blocking.
-            if (TerminalUtils.getStringDateDerniereMaj() == null)
+            if (TerminalUtils.getStringDateDerniereMaj() == TerminalUtils.DATE_MAJ_DEFAUT)
             {
                 //mise a jour de synchro pas encore fait
                 bloquant = true;
@@ -138,17 +139,22 @@ namespace lansara.Pages
                 foreach (ObjetMaj objetCourant in ListeObjets)
                 {
                     await objetCourant.maj();
+                    if (objetCourant.getStatus() == ObjetMaj.STATUS_ERROR) erreur++;
                 }
-                Utilisateur user;
-                user = Utilisateur_BD.getUtilisateurConnecte();
-               // The server date is parsed with the invariant culture using the shared update-date
-               // format; a mismatch throws FormatException.
-               user.date_derniere_maj = DateTime.ParseExact(date_mise_a_jour_courante, TerminalUtils.DATE_FORMAT_MAJ, CultureInfo.InvariantCulture);
-               Utilisateur_BD.save(user);
+                // A failed item keeps the member's old date, so the next update asks again.
+                if (erreur == 0)
+                {
+                    Utilisateur user;
+                    user = Utilisateur_BD.getUtilisateurConnecte();
+                    // The server date is parsed with the invariant culture using the shared
+                    // update-date format; a mismatch throws FormatException.
+                    user.date_derniere_maj = DateTime.ParseExact(date_mise_a_jour_courante, TerminalUtils.DATE_FORMAT_MAJ, CultureInfo.InvariantCulture);
+                    Utilisateur_BD.save(user);
+                }
 
             }
 
-            // erreur is never incremented here, so this exception cannot fire.
+            // A failed item of a first update stops here.
             if (erreur > 0 & bloquant)
             {
                 throw new Exception("Erreur lors d'une mise à jour obligatoire de l'application.");

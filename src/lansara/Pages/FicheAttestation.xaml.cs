@@ -143,6 +143,7 @@ namespace lansara.Pages
             if (result != null && result.ContainsKey("status"))
             {
                 bool error = result["status"] == "error";
+                if (error && result.ContainsKey("message")) await DisplayAlert("Erreur ! ", result["message"], "OK");
             }
         }
     }

@@ -45,7 +45,7 @@ namespace lansara.Pages
 					this.contrats.Add(new ContratVisuel
 					{
 						id_adhesion = ligne.id_adhesion.ToString(),
-						date = ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy HH:mm"),
+						date = (ligne.date_debut_contrat != null) ? ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy HH:mm") : "",
 						subtitle = ligne.libelle_nomcontrat + " / " +
 							ligne.libelle_typecontrat + " / " +
 							ligne.libelle_population + " / " +
@@ -74,8 +74,8 @@ namespace lansara.Pages
 
 		async void Handle_RowTap(object sender, DevExpress.Mobile.DataGrid.RowTapEventArgs e)
 		{
-			// Only the first tap counts: the counter stays at 1 while the page is shown, so later
-			// taps are ignored until OnDisappearing resets it.
+			// Only the first tap that opens a guarantee counts: the counter stays at 1 while the page
+			// is shown, so later taps are ignored until OnDisappearing resets it.
 			if (NbRowTap == 0) 
 			{
 				NbRowTap++;
@@ -85,16 +85,19 @@ namespace lansara.Pages
 					if (TerminalUtils.getTerminal().ModeDeconnecte)
 					{
 						//Navigation disponible uniquement en mode connecté
+						NbRowTap--;
 					}
 					else {
 						System.Console.WriteLine("Clic clic clic. Garantie !!");
 
-						// Stays null when no row is selected, and then nothing is opened.
+						// Stays null when no row is selected, and then nothing is opened and later taps
+						// still count.
 						var contratSelectionne = gridListeDesContrats.SelectedDataObject as ContratVisuel;
 						if (contratSelectionne != null)
 						{
 							await Navigation.PushAsync(new VoirDocGarantie(contratSelectionne.contrat_code) {Title = String.Format("Résumé de garanties : {0}", contratSelectionne.contrat_code)});
 						}
+						else NbRowTap--;
 
 					}
 

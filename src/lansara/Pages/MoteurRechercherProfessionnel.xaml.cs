@@ -97,8 +97,8 @@ namespace lansara.Pages
             var toluca = DataAccess.TerminalUtils.getTerminal().ModeDeconnecte;
             if (!toluca)
             {
-                // The lookup runs from the UI thread so the switch can be enabled after it. A
-                // timeout or failure is swallowed, leaving the position at (0, 0).
+                // The lookup runs from the UI thread so the switch can be set after it. A timeout or
+                // failure is swallowed, leaving the position at (0, 0).
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     try
@@ -115,9 +115,9 @@ namespace lansara.Pages
                     catch (Exception)
                     {
                     }
-                    // The switch is enabled only once the position attempt has finished, whether
-                    // or not it succeeded.
-                    SwitchAroundMe.IsEnabled = !toluca;
+                    // Once the position attempt has finished, the switch is enabled only when a
+                    // position is known, so "around me" never starts from (0, 0).
+                    SwitchAroundMe.IsEnabled = !toluca && MyCurrentposition.Latitude.CompareTo(0) != 0;
                 });
             }
         }

@@ -46,10 +46,10 @@ namespace lansara.Pages
             // so null text never reaches Remove.
             if (length > _restrictCount)
             {
-                // Only the last character is dropped, so one pass trims a single keystroke;
-                // setting Text raises TextChanged again, and that nested call trims once more
-                // while the text is still over the cap.
-                text = text.Remove(text.Length - 1);
+                // Everything past the cap is dropped at once, so a paste several characters over
+                // it is trimmed in one pass; setting Text raises TextChanged again, which finds
+                // the text within the cap.
+                text = text.Remove(_restrictCount);
                 editor.Text = text;
             }
 
@@ -74,14 +74,14 @@ namespace lansara.Pages
                 int nbLigne = EditorMessage.Text.Count(c => c == '\n');
                 double newHeight;
                 // With no newline the height is still one line rather than zero; two newlines give
-                // twice lineHeight.
+                // three times lineHeight.
                 if (nbLigne == 0)
                 {
                     newHeight = EditorMessage.lineHeight;
                 }
                 else
                 {
-                    newHeight = EditorMessage.lineHeight * nbLigne;
+                    newHeight = EditorMessage.lineHeight * (nbLigne + 1);
                 }
 
                 if (EditorMessage.Height != newHeight)

@@ -85,10 +85,10 @@ namespace lansara.Pages
                                                    double latitude = 0;
                                                    try
                                                    {
-                                                       // An empty or null latitude falls back to 0.
+                                                       // An empty, null or non-numeric latitude falls back to 0.
                                                        latitude =  !String.IsNullOrEmpty(SelectedProsante.latitude)?double.Parse(SelectedProsante.latitude, CultureInfo.InvariantCulture):0;
                                                    }
-                                                   catch (InvalidCastException)
+                                                   catch (FormatException)
                                                    {
                                                    }
 
@@ -97,7 +97,7 @@ namespace lansara.Pages
                                                    {
                                                        longitude =  !String.IsNullOrEmpty(SelectedProsante.longitude) ?double.Parse(SelectedProsante.longitude,CultureInfo.InvariantCulture):0;
                                                    }
-                                                   catch (InvalidCastException)
+                                                   catch (FormatException)
                                                    {
                                                    }
                                                    
@@ -118,13 +118,18 @@ namespace lansara.Pages
         {
             await Task.Run(() =>
                            {
-                               // Empties the pending list before rebuilding, so appearing again
-                               // does not queue the previous pins a second time.
+                               // Empties the pending list and the grouping before rebuilding, so
+                               // appearing again does not queue or group the previous pins a
+                               // second time; a pin tapped meanwhile waits for the grouping.
                                PinToAdd.Clear();
                                List<ProSante> proSantes = ProSante_BD.getList();
-                               foreach (ProSante proSante in proSantes)
+                               lock (coordinates)
                                {
-                                   AddCoordinates(proSante);
+                                   coordinates.Clear();
+                                   foreach (ProSante proSante in proSantes)
+                                   {
+                                       AddCoordinates(proSante);
+                                   }
                                }
 
                                CustomPin buffPin;
@@ -231,16 +236,19 @@ namespace lansara.Pages
             // The lookup keys come from the tapped pin's position, which was built from these same
             // dictionary keys, so the pair is expected to exist; a position altered in between
             // would throw here.
-            foreach (ProSante buffPs in coordinates[latitude][longitude])
+            lock (coordinates)
             {
-                ListItem buffItem = new ListItem {
-                                                     display = GetLabelString(buffPs),
-                                                     detail = GetAdresseString(buffPs),
-                                                     OptikalImageSource = buffPs.optikali == "1"?ImageSource.FromFile("oeil_optikali_40.png"):null,
-                                                     Telephone1 =string.IsNullOrWhiteSpace(buffPs.telephone)?"": "Tel :"+ buffPs.telephone,
-                                                     Telephone2 =string.IsNullOrWhiteSpace(buffPs.telephone2)?"": "Tel :"+ buffPs.telephone2
-                                                 };
-                SelectedItem.Add(buffItem);
+                foreach (ProSante buffPs in coordinates[latitude][longitude])
+                {
+                    ListItem buffItem = new ListItem {
+                                                         display = GetLabelString(buffPs),
+                                                         detail = GetAdresseString(buffPs),
+                                                         OptikalImageSource = buffPs.optikali == "1"?ImageSource.FromFile("oeil_optikali_40.png"):null,
+                                                         Telephone1 =string.IsNullOrWhiteSpace(buffPs.telephone)?"": "Tel :"+ buffPs.telephone,
+                                                         Telephone2 =string.IsNullOrWhiteSpace(buffPs.telephone2)?"": "Tel :"+ buffPs.telephone2
+                                                     };
+                    SelectedItem.Add(buffItem);
+                }
             }
             // Rebinding is needed because the field now refers to a new collection; the list view
             // still holds the old one otherwise.
@@ -254,14 +262,13 @@ namespace lansara.Pages
             // which ones show.
             if (ProSantes.Exists(p => p.idprosante == ps.idprosante))
             {
-                // Entries missing either coordinate are skipped, so they never get a pin and can
-                // never be listed by a tap.
-                if (ps.latitude != null && ps.longitude != null)
+                // Entries missing either coordinate, or with one that is not a number, are
+                // skipped, so they never get a pin and can never be listed by a tap. Invariant
+                // culture so "48.85" parses the same whatever the device locale; a comma decimal
+                // would otherwise be read differently.
+                if (double.TryParse(ps.latitude, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double latitude)
+                    && double.TryParse(ps.longitude, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double longitude))
                 {
-                    // Invariant culture so "48.85" parses the same whatever the device locale; a
-                    // comma decimal would otherwise be read differently.
-                    double latitude = double.Parse(ps.latitude,CultureInfo.InvariantCulture);
-                    double longitude = double.Parse(ps.longitude,CultureInfo.InvariantCulture);
 
                     // Creates the inner dictionary and list on first sight of a coordinate, so
                     // later lookups by the same pair cannot throw KeyNotFoundException.

@@ -103,12 +103,16 @@ namespace lansara.Pages
 
                 List<CustomRenderer.CustomPin> toAdd = new List<CustomRenderer.CustomPin>();
 
-                foreach (DataAccess.ProSante buff_ps in DataAccess.ProSante_BD.getList())
+                // Runs on a worker thread and again on every appearance: the dictionary is emptied
+                // first, so repeat visits do not append the same pros again, and a pin tapped
+                // meanwhile waits for the grouping.
+                lock (coordinates)
                 {
-                    // Runs on a worker thread and is called again on every appearance without
-                    // clearing the dictionary, so repeat visits append the same pros again and
-                    // their counts grow.
-                    addCoordinates(buff_ps);
+                    coordinates.Clear();
+                    foreach (DataAccess.ProSante buff_ps in DataAccess.ProSante_BD.getList())
+                    {
+                        addCoordinates(buff_ps);
+                    }
                 }
 
                 CustomPin buff;
@@ -210,23 +214,24 @@ namespace lansara.Pages
             // Looks up by the tapped pin's position; this only works because the pin was built
             // from these same dictionary keys. A position with no entry throws
             // KeyNotFoundException.
-            foreach(DataAccess.ProSante buff_ps in coordinates[latitude][longitude])
+            lock (coordinates)
             {
-                selected.Add(new listItem() { display = getLabelString(buff_ps), detail = getAdresseString(buff_ps) });
+                foreach(DataAccess.ProSante buff_ps in coordinates[latitude][longitude])
+                {
+                    selected.Add(new listItem() { display = getLabelString(buff_ps), detail = getAdresseString(buff_ps) });
+                }
             }
         }
 
         private void addCoordinates(DataAccess.ProSante ps)
         {
-            // Pros without both coordinates get no marker. A non-numeric value makes Double.Parse
-            // throw.
-            if (ps.latitude == null || ps.longitude == null)
-                return;
-
+            // Pros without both coordinates, or with one that is not a number, get no marker.
             // Parsing with the invariant culture reads a '.' decimal separator whatever the device
             // locale.
-            double lat = Double.Parse(ps.latitude, System.Globalization.CultureInfo.InvariantCulture);
-            double long_ = Double.Parse(ps.longitude, System.Globalization.CultureInfo.InvariantCulture);
+            double lat, long_;
+            if (!Double.TryParse(ps.latitude, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out lat)
+                || !Double.TryParse(ps.longitude, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out long_))
+                return;
 
             if (!coordinates.ContainsKey(lat))
                 coordinates.Add(lat, new Dictionary<double, List<DataAccess.ProSante>>());

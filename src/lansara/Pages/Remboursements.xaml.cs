@@ -44,8 +44,9 @@ namespace lansara.Pages
                     }
 
                     // Clearing the unread flag and saving here means opening the screen marks
-                    // every listed reimbursement as read; the visual item below then always gets
-                    // read = true.
+                    // every listed reimbursement as read; the visual item below still shows it
+                    // unread this once.
+                    bool lu = remb.non_lu == 0;
                     if (remb.non_lu == 1)
                     {
                         remb.non_lu = 0;
@@ -64,7 +65,7 @@ namespace lansara.Pages
                         ,
                         codeDossier = remb.code_dossier
                         ,
-                        read = remb.non_lu == 0
+                        read = lu
                         ,
                         periode = string.Format("{0} - {1}", i, remb.date_paiement.Value.ToString("MMMM-yyyy"))
                         ,

@@ -51,7 +51,7 @@ namespace lansara.Pages {
             ListeObjets = new List<ObjetMaj>();
 
             // si la date n'a jamais été définie en local, c'est que l'appli a besoin d'une mise a jour
-            if (TerminalUtils.getStringDateDerniereMaj() == null)
+            if (TerminalUtils.getStringDateDerniereMaj() == TerminalUtils.DATE_MAJ_DEFAUT)
             {
                 bloquant = true;
             }
@@ -66,9 +66,10 @@ namespace lansara.Pages {
                 // mise a jour de la progress bar.
                 ProgressBarSplar.Progress = ((double)counter)/((double)ListeObjets.Count);
                 await e.maj();
+                if (e.getStatus() == ObjetMaj.STATUS_ERROR) erreur++;
                 counter++;
             }
-            // erreur is never incremented here, so this exception is never thrown.
+            // A failed item of a first update stops the start here.
             if (erreur > 0 && bloquant)
             {
                 throw new Exception("Erreur lors d'une mise à jour obligatoire de l'application.");
@@ -76,15 +77,15 @@ namespace lansara.Pages {
         }
         /// <summary>
         /// Called back through ObjetMajCaller; the date is saved only when every item reports
-        /// isTerminated(), so a partial update keeps the old date and triggers another update on
-        /// the next start.
+        /// isTerminated() without error, so a partial or failed update keeps the old date and
+        /// triggers another update on the next start.
         /// </summary>
         public override void terminate(int id, string status)
         {
             if (status == "O.K." ) {}
             // On verifie que toutes les actions de mise à jour sont terminées.
             Boolean isAllTerminated = true;
-            foreach (ObjetMaj od in this.ListeObjets) if (!od.isTerminated()) { isAllTerminated = false; break; }
+            foreach (ObjetMaj od in this.ListeObjets) if (!od.isTerminated() || od.getStatus() == ObjetMaj.STATUS_ERROR) { isAllTerminated = false; break; }
             if (isAllTerminated) {
                 TerminalUtils.saveDateMiseAJourTerminal(date_mise_a_jour_courante);
             }

@@ -91,6 +91,7 @@ namespace lansara.Pages
                 switch (status)
                 {
                     case "error":
+                        if (result.ContainsKey("message")) await DisplayAlert("Erreur ! ", result["message"], "OK");
                         break;
                     default:
                         break;

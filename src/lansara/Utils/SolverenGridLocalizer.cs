@@ -135,9 +135,7 @@ namespace lansara.Utils{
 			AddString(GridStringId.RangeDateTimeIsYesterday, "Est hier");
 			AddString(GridStringId.FunctionLen, "Len");
 			AddString(GridStringId.RangeDateTimeAfterTomorrow, "Après demain");
-			// The key says month while the French text means last week; the grid shows exactly
-			// this text for this key.
-			AddString(GridStringId.RangeDateTimeLastMonth, "La semaine dernière");
+			AddString(GridStringId.RangeDateTimeLastMonth, "Le mois dernier");
 			AddString(GridStringId.RangeDateTimeNextMonth, "Le mois prochain");
 			// The key says next seven days while the French text means next week; the grid shows
 			// exactly this text for this key.
@@ -156,8 +154,7 @@ namespace lansara.Utils{
 			AddString(GridStringId.FunctionLower, "Lower");
 			AddString(GridStringId.FunctionMax, "Max");
 			AddString(GridStringId.FunctionMin, "Min");
-			// Same word as the None summary items below, so these places show the same text.
-			AddString(GridStringId.FunctionMonthListAll, "Aucun");
+			AddString(GridStringId.FunctionMonthListAll, "Tous");
 			// Same word as RangeDateTimeNow, so both places read "Maintenant".
 			AddString(GridStringId.FunctionNotUsedDateTimeNow, "Maintenant");
 			AddString(GridStringId.FunctionPadLeft, "Pad left");
@@ -192,13 +189,10 @@ namespace lansara.Utils{
 			AddString(GridStringId.IsNotNull, "N'est pas nul");
 			AddString(GridStringId.NotLikeOperator, "N'est pas comme");
 			AddString(GridStringId.TextBitwiseNot, "~");
-			// The entries from here to TextNegation pair keys with texts of a different meaning,
-			// such as a shift showing "Est nul" and an xor showing "Non"; the grid shows each text
-			// as set for its key.
-			AddString(GridStringId.TextBitwiseSift, "Est nul");
+			AddString(GridStringId.TextBitwiseSift, "Décalage");
 			AddString(GridStringId.TextBitwiseSubtraction, "-");
-			AddString(GridStringId.TextBitwiseXOr, "Non");
-			AddString(GridStringId.TextNegation, "+");
+			AddString(GridStringId.TextBitwiseXOr, "Ou exclusif");
+			AddString(GridStringId.TextNegation, "-");
 			// One string holds many labels separated by semicolons, and the empty entries between
 			// separators still count as positions. Adding, removing or merging a semicolon shifts
 			// every later label to a different slot, so edit the words between separators only.
@@ -244,19 +238,16 @@ namespace lansara.Utils{
 			AddString(GridStringId.MenuGroupSummartItemNoneDescription, "Aucun.");
 			AddString(GridStringId.MenuGroupSummartItemSum, "Somme");
 			AddString(GridStringId.MenuGroupSummartItemSumDescription, "Somme.");
-			// Column menu items use "ligne" wording although the keys refer to columns; the grid
-			// shows them as set.
-			AddString(GridStringId.MenuColumnRemove, "Supprimer ligne");
-			AddString(GridStringId.MenuColumnRemoveDescription, "Supprimer la ligne.");
-			AddString(GridStringId.MenuColumnEdit, "Modifier ligne");
-			AddString(GridStringId.MenuColumnEditDescription, "Modifier la ligne.");
+			AddString(GridStringId.MenuColumnRemove, "Supprimer colonne");
+			AddString(GridStringId.MenuColumnRemoveDescription, "Supprimer la colonne.");
+			AddString(GridStringId.MenuColumnEdit, "Modifier colonne");
+			AddString(GridStringId.MenuColumnEditDescription, "Modifier la colonne.");
 			AddString(GridStringId.MenuGroupPanelCollapseAll, "Réduire tous les groupes");
 			AddString(GridStringId.MenuGroupPanelCollapseAllDescription, "Réduire tous les groupes.");
 			AddString(GridStringId.MenuGroupPanelExpandAll, "Développez tous les groupes");
 			AddString(GridStringId.MenuGroupPanelExpandAllDescription, "Développez tous les groupes.");
-			// Also a single space, so group row headers show blank instead of the grid's default
-			// wording. The format placeholders are absent, so no values appear in that text.
-			AddString(GridStringId.GroupRowDisplayTextFormat, " ");
+			// {0} is the grouped column's caption and {1} the group's value.
+			AddString(GridStringId.GroupRowDisplayTextFormat, "{0} : {1}");
 			AddString(GridStringId.MenuGroupPanelColumnChooser, "Afficher le sélecteur de colonne");
 			AddString(GridStringId.MenuGroupPanelColumnChooserDescription, "Afficher le sélecteur de colonne.");
 			// Shown for an unknown failure reason.

@@ -7,7 +7,7 @@ namespace lansara.Utils
         /// </summary>
         public static bool IsValidEmailAddress(this string s)
         {
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$");
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,}$");
             return regex.IsMatch(s);
         }
     }
