@@ -126,17 +126,21 @@ namespace lansara.Tests
                     Assert.Equal("Dr FONTAINE Gérard. Chirurgien-dentiste", Assert.Single(Listed(p)).display);
                 });
 
-                // Shown again (back from a page above it), the map groups each professional once.
+                // Shown again (back from a page above it), the map is redrawn (hidden and shown twice) with
+                // each place's pin once and each professional grouped once.
+                var carte = AppDriver.On(p => p.FindByName<CustomMap>("RechercheMap"));
+                int vues = 0;
+                AppDriver.On(p => carte.PropertyChanged += (s, e) => { if (e.PropertyName == "IsVisible") vues++; });
                 AppDriver.On(p => p.Navigation.PushAsync(new ContentPage(), false));
                 AppDriver.On(p => p.Navigation.PopAsync(false));
-                var carte = AppDriver.WaitFor<RechercheProfessionnel>().FindByName<CustomMap>("RechercheMap");
-                Assert.True(AndroidHost.WaitUntil(() => carte.CustomPins.Count == 8));
+                Assert.True(AndroidHost.WaitUntil(() => vues == 4));
                 AppDriver.On(p =>
                 {
-                    Assert.Equal(carte.CustomPins.Take(4).Select(c => (c.Pin.Label, c.type)), carte.CustomPins.Skip(4).Select(c => (c.Pin.Label, c.type)));
-                    carte.CustomPins.Last(c => c.type == 3).Pin.SendMarkerClick();
+                    Assert.Equal(4, carte.CustomPins.Count);
+                    carte.CustomPins.Single(c => c.type == 3).Pin.SendMarkerClick();
                     Assert.Equal(3, Listed(p).Count);
                 });
+                Assert.Equal(4, AppDriver.Output().Count(l => l.StartsWith("Marker ")));
             });
         }
 

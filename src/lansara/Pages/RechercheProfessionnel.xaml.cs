@@ -191,9 +191,12 @@ namespace lansara.Pages
                                // runs on a background task.
                                Device.BeginInvokeOnMainThread(() =>
                                                               {
+                                                                  // A place that already has its pin from an
+                                                                  // earlier showing does not get a second one.
                                                                   foreach (CustomPin pin in PinToAdd)
                                                                   {
-                                                                      RechercheMap.AddCustomPin(pin);
+                                                                      if (!RechercheMap.CustomPins.Any(c => c.Pin.Position.Equals(pin.Pin.Position)))
+                                                                          RechercheMap.AddCustomPin(pin);
                                                                   }
 
 
