@@ -174,9 +174,12 @@ namespace lansara.Pages
                 // worker from touching the map.
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    // A place that already has its pin from an earlier showing does not get a second
+                    // one.
                     foreach (CustomPin pin in toAdd)
                     {
-                        RechercheMap.AddCustomPin(pin);
+                        if (!RechercheMap.CustomPins.Any(c => c.Pin.Position.Equals(pin.Pin.Position)))
+                            RechercheMap.AddCustomPin(pin);
                     }
 
                     // Hiding and showing again makes the map redraw with the new pins.
