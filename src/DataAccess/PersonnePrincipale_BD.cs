@@ -112,8 +112,8 @@ namespace DataAccess
                     foreach (PersonnePrincipale item in list)
                     {
                         System.Console.WriteLine("Save : " + item.id_personne + " / " + item.nom + " / " + item.prenom);
-                        // InsertOrReplace keys on id_personne (the _id column), so a record with the same
-                        // id overwrites the stored row.
+                        // InsertOrReplace keys on id_personne (the _id column), so a record with
+                        // the same id overwrites the stored row.
                         PersonnePrincipale_BD.save(item);
                     }
                     me.db.Commit();
