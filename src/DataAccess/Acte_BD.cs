@@ -69,21 +69,14 @@ namespace DataAccess
 			// One transaction for the batch. If two entries share an id, the later one wins.
 			lock (Data.Connection)
 			{
-				me.db.BeginTransaction();
-				try
+				// A failed row rolls the whole batch back and its error is thrown again.
+				me.db.RunInTransaction(() =>
 				{
 					foreach (Acte item in list)
 					{
 						save(item);
 					}
-					me.db.Commit();
-				}
-				catch
-				{
-					// A failed row undoes the whole batch and ends the transaction.
-					me.db.Rollback();
-					throw;
-				}
+				});
 			}
 		}
 

@@ -139,21 +139,14 @@ namespace DataAccess
 
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (Beneficiaire i in liste_elements)
                     {
                         save(i);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
         }
 

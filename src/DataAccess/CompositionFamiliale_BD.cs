@@ -70,22 +70,15 @@ namespace DataAccess
 
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (CompositionFamiliale item in list)
                     {
                         System.Console.WriteLine("Save : " + item.id_personne + " / " + item.nom + " / " + item.prenom);
                         CompositionFamiliale_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
         }
 

@@ -68,22 +68,15 @@ namespace DataAccess
 			// one wins.
 			lock (Data.Connection)
 			{
-				me.db.BeginTransaction();
-				try
+				// A failed row rolls the whole batch back and its error is thrown again.
+				me.db.RunInTransaction(() =>
 				{
 					foreach (Contact item in list)
 					{
 						System.Console.WriteLine("Save : " + item.id_contact + " / " + item.email + " / " + item.nom);
 						save(item);
 					}
-					me.db.Commit();
-				}
-				catch
-				{
-					// A failed row undoes the whole batch and ends the transaction.
-					me.db.Rollback();
-					throw;
-				}
+				});
 			}
 		}
 

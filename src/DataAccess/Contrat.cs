@@ -256,22 +256,15 @@ namespace DataAccess
 
 			lock (Data.Connection)
 			{
-				me.db.BeginTransaction();
-				try
+				// A failed row rolls the whole batch back and its error is thrown again.
+				me.db.RunInTransaction(() =>
 				{
 					foreach (Contrat c in retourlist) 
 					{
 						Console.WriteLine ("Save : " + c.id_adhesion.ToString() + " / " + c.typecontrat_id_typecontrat.ToString() + " / " + c.nomcontrat_id_nomcontrat.ToString());
 				        Contrat_BD.save(c);
 					}   
-					me.db.Commit();
-				}
-				catch
-				{
-					// A failed row undoes the whole batch and ends the transaction.
-					me.db.Rollback();
-					throw;
-				}
+				});
 			}
 		}      
 

@@ -177,21 +177,14 @@ namespace DataAccess
             // connection lock, which save takes again for each row.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (DetailRemboursement i in liste_elements)
                     {
                         save(i);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
         }
 

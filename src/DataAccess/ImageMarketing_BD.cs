@@ -94,22 +94,15 @@ namespace DataAccess
             // methods.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (ImageMarketing item in list)
                     {
                         System.Console.WriteLine("Save : " + item.id_imagemarketing + " / " + item.UrlComplete + " / " + item.DatePublication);
                         ImageMarketing_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
             return;
         }

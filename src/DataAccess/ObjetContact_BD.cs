@@ -69,22 +69,15 @@ namespace DataAccess
 			// one wins.
 			lock (Data.Connection)
 			{
-				me.db.BeginTransaction();
-				try
+				// A failed row rolls the whole batch back and its error is thrown again.
+				me.db.RunInTransaction(() =>
 				{
 					foreach (ObjetContact item in list)
 					{
 						System.Console.WriteLine("Save : " + item.id_objetcontact + " / " + item.objet + " / " + item.contact_id_contact);
 						save(item);
 					}
-					me.db.Commit();
-				}
-				catch
-				{
-					// A failed row undoes the whole batch and ends the transaction.
-					me.db.Rollback();
-					throw;
-				}
+				});
 			}
 		}
 

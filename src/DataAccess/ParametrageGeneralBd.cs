@@ -55,22 +55,15 @@ namespace DataAccess
             // lock, which Save takes again per item.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (ParametrageGeneral item in liste)
                     {
                         System.Console.WriteLine(string.Format("Save : {0} / {1} /{2}", item.IdParametrageGeneral,item.Code,item.Valeur));
                         Save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
 
             return;

@@ -103,11 +103,11 @@ namespace DataAccess
             }
 
             // The transaction is held under the connection lock, which save() takes again on each
-            // item; an exception before Commit rolls it back.
+            // item.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (PersonnePrincipale item in list)
                     {
@@ -116,14 +116,7 @@ namespace DataAccess
                         // the same id overwrites the stored row.
                         PersonnePrincipale_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
 
             return;

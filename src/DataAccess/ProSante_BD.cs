@@ -158,22 +158,15 @@ namespace DataAccess
             // each save takes it again.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (ProSante item in list)
                     {
                         System.Console.WriteLine("Save : " + item.idprosante);
                         ProSante_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
 
             return;

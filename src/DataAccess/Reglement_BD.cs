@@ -81,22 +81,15 @@ namespace DataAccess
 
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (Reglement item in list)
                     {
                         System.Console.WriteLine("Save : " + item.id_reglement + " / " + item.date_reglement_s);
                         Reglement_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
         }
 

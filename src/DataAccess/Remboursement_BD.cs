@@ -68,22 +68,15 @@ namespace DataAccess
 
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (Remboursement item in list)
                     {
                         System.Console.WriteLine("Save : " + item.id_remboursement + " / " + item.code_dossier);
                         Remboursement_BD.save(item);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
         }
 

@@ -67,8 +67,8 @@ namespace DataAccess
 			// one wins.
 			lock (Data.Connection)
 			{
-				me.db.BeginTransaction();
-				try
+				// A failed row rolls the whole batch back and its error is thrown again.
+				me.db.RunInTransaction(() =>
 				{
 					foreach (SituationFamiliale item in list)
 					{
@@ -76,14 +76,7 @@ namespace DataAccess
 						System.Console.WriteLine("Save : " + item.id_situationfamiliale + " / " + "" + " / " + item.libelle);
 						save(item);
 					}
-					me.db.Commit();
-				}
-				catch
-				{
-					// A failed row undoes the whole batch and ends the transaction.
-					me.db.Rollback();
-					throw;
-				}
+				});
 			}
 		}
 

@@ -52,21 +52,14 @@ namespace DataAccess
             // before anything is written.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (Specialite tmp in liste) {
                         Console.WriteLine("Save : "+tmp.id_specialite+" / "+tmp.code+" / "+tmp.libelle);
                         save(tmp);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
 		}
 		

@@ -60,21 +60,14 @@ namespace DataAccess
             // before anything is written.
             lock (Data.Connection)
             {
-                me.db.BeginTransaction();
-                try
+                // A failed row rolls the whole batch back and its error is thrown again.
+                me.db.RunInTransaction(() =>
                 {
                     foreach (TypeFacturation tmp in liste) {
                         Console.WriteLine("Save : "+tmp.id_typefacturation+" / "+tmp.code+" / "+tmp.libelle);
                         save(tmp);
                     }
-                    me.db.Commit();
-                }
-                catch
-                {
-                    // A failed row undoes the whole batch and ends the transaction.
-                    me.db.Rollback();
-                    throw;
-                }
+                });
             }
 		}
 		
