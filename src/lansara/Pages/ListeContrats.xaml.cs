@@ -28,39 +28,34 @@ namespace lansara.Pages
 			// added.
 			gridListeDesContrats.ItemsSource = this.contrats;
 
-			using (var listeContrats = Contrat_BD.getListeContratsHybride(TerminalUtils.getIdUtilisateurConnecte()).GetEnumerator())
+			foreach (var ligne in Contrat_BD.getListeContratsHybride(TerminalUtils.getIdUtilisateurConnecte()))
 			{
-				while (listeContrats.MoveNext())
+			    // Beneficiaries are fetched again for every contract, then kept when they
+			    // share its id_adhesion and their code is not "A".
+			    var listeBenef =
+			        (from l in Beneficiaire_BD.getListeBeneficiaires(TerminalUtils.getIdUtilisateurConnecte())
+			            where l.id_adhesion.Equals(ligne.id_adhesion) && l.code != "A"
+			            select new { benf = String.Format("{0} {1} ({2})", l.nom, l.prenom, l.libelle) }).ToList();
+				// Beneficiaries are joined with a bare comma; with none, the column shows an
+				// empty string.
+				this.contrats.Add(new ContratVisuel
 				{
-				    var ligne = listeContrats.Current;
-				    // Beneficiaries are fetched again for every contract, then kept when they
-				    // share its id_adhesion and their code is not "A".
-				    var listeBenef =
-				        new List<f<string>>(
-				            from l in Beneficiaire_BD.getListeBeneficiaires(TerminalUtils.getIdUtilisateurConnecte())
-				            where l.id_adhesion.Equals(ligne.id_adhesion) && l.code != "A"
-				            select new f<string>(String.Format("{0} {1} ({2})", l.nom, l.prenom, l.libelle)));
-					// Beneficiaries are joined with a bare comma; with none, the column shows an
-					// empty string.
-					this.contrats.Add(new ContratVisuel
-					{
-						id_adhesion = ligne.id_adhesion.ToString(),
-						date = (ligne.date_debut_contrat != null) ? ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy HH:mm") : "",
-						subtitle = ligne.libelle_nomcontrat + " / " +
-							ligne.libelle_typecontrat + " / " +
-							ligne.libelle_population + " / " +
-							ligne.libelle_typefacturation + " / " +
-							ligne.libelle_originesuspension,
-						read = (ligne.typesuspension_idtypesuspension == 0),
-						contrat_code = ligne.libelle_nomcontrat,
-						image_garantie = ImageSource.FromFile("icone_garantie.png"),
-						contrat_type = ligne.libelle_typecontrat,
-						contrat_date_ouverture = (ligne.date_debut_contrat != null) ? ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy") : "",
-						contrat_date_fin = (ligne.date_fin_contrat != null) ? ligne.date_fin_contrat.Value.ToString("dd/MM/yyyy") : "",
-						contrat_suspension = ligne.libelle_originesuspension,
-						beneficiaires = String.Join(",", listeBenef.Select(e => e.benf))
-					});
-				}
+					id_adhesion = ligne.id_adhesion.ToString(),
+					date = (ligne.date_debut_contrat != null) ? ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy HH:mm") : "",
+					subtitle = ligne.libelle_nomcontrat + " / " +
+						ligne.libelle_typecontrat + " / " +
+						ligne.libelle_population + " / " +
+						ligne.libelle_typefacturation + " / " +
+						ligne.libelle_originesuspension,
+					read = (ligne.typesuspension_idtypesuspension == 0),
+					contrat_code = ligne.libelle_nomcontrat,
+					image_garantie = ImageSource.FromFile("icone_garantie.png"),
+					contrat_type = ligne.libelle_typecontrat,
+					contrat_date_ouverture = (ligne.date_debut_contrat != null) ? ligne.date_debut_contrat.Value.ToString("dd/MM/yyyy") : "",
+					contrat_date_fin = (ligne.date_fin_contrat != null) ? ligne.date_fin_contrat.Value.ToString("dd/MM/yyyy") : "",
+					contrat_suspension = ligne.libelle_originesuspension,
+					beneficiaires = String.Join(",", listeBenef.Select(e => e.benf))
+				});
 			}
 		}		
 		
