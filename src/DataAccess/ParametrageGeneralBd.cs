@@ -160,7 +160,7 @@ namespace DataAccess
         {
             lock (Data.Connection)
             {
-                var result = me.db.InsertOrReplace(item);
+                me.db.InsertOrReplace(item);
                 return item.IdParametrageGeneral;
             }
         }

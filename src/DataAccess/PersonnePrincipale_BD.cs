@@ -207,7 +207,7 @@ namespace DataAccess
         {
             lock (Data.Connection)
             {
-                var result = me.db.InsertOrReplace(item);
+                me.db.InsertOrReplace(item);
                 return item.id_personne;
             }
         }

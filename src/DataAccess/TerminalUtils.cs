@@ -150,7 +150,7 @@ namespace DataAccess
             // down to second, e.g. "2017-03-01 10:00:00" is below "2017-03-02 00:00:00".
             string bd_date = TerminalUtils.getTerminal().MAJ_DERNIERE_DATE_STABLE.ToString(TerminalUtils.DATE_FORMAT_MAJ);
 
-            if (String.Compare(TerminalUtils.getTerminal().MAJ_DERNIERE_DATE_STABLE.ToString(TerminalUtils.DATE_FORMAT_MAJ), ws_date) < 0)
+            if (String.Compare(bd_date, ws_date) < 0)
             {
                 if (!TerminalUtils.isMajTodo())
                 {

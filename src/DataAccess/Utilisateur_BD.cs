@@ -399,8 +399,7 @@ namespace DataAccess
             parameters.Add("optinZALTAZO", obj.infoCommercialZALTAZO);
             parameters.Add("optinGroupeLANSARACourtage", obj.infoCommercialGroupeLANSARACourtage);
             parameters.Add("numTelephone", obj.numTelephone);
-            JsonValue result = await makeWSCallAndGetJson("DOInscription", parameters);
-            return result;
+            return await makeWSCallAndGetJson("DOInscription", parameters);
         }
 
         protected static async Task<JsonValue> makeWSCallAndGetJson(String ActionWS, Dictionary<string, string> parameters)

@@ -194,11 +194,11 @@ namespace WS_SOLVEREN
 		/// </summary>
 		public static DateTime? StringToDateTime(string str)
 		{
-			return str == null ? null : new DateTime?(DateTime.ParseExact(str, "yyyy-MM-dd HH:mm:ss", (IFormatProvider)CultureInfo.InvariantCulture));
+			return str == null ? null : new DateTime?(DateTime.ParseExact(str, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
 		}
 		public static DateTime? StringToDate(string str)
 		{
-			return str == null ? null : new DateTime?(DateTime.ParseExact(str, "yyyy-MM-dd", (IFormatProvider)CultureInfo.InvariantCulture));
+			return str == null ? null : new DateTime?(DateTime.ParseExact(str, "yyyy-MM-dd", CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>

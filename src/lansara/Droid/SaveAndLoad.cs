@@ -55,9 +55,9 @@ namespace lansara.Droid
         public string GetImagePath(string filename)
         {
             var documentsPath = System.Environment.GetFolderPath(
-                Environment.SpecialFolder.Personal); var filePath = Path.Combine(documentsPath, filename);
+                Environment.SpecialFolder.Personal);
 
-            return filePath;
+            return Path.Combine(documentsPath, filename);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace lansara.ORM
                 new System.Collections.Generic.Dictionary<string, string>();
             // The user's last-update date is sent as P_DATE, along with the user id.
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             // Row counts are logged before and after the save, so the effect of each update shows
             // in the console.
@@ -84,7 +84,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, Contrat_BD.getCount());
 
@@ -124,7 +124,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, Remboursement_BD.getCount());
 
@@ -164,7 +164,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, DetailRemboursement_BD.getCount());
 
@@ -205,7 +205,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, Reglement_BD.getCount());
 
@@ -245,7 +245,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, Beneficiaire_BD.getCount());
 
@@ -285,7 +285,7 @@ namespace lansara.ORM
             System.Collections.Generic.Dictionary<string, string> parameters =
                 new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("P_DATE", TerminalUtils.getStringDateDerniereMajUtilisateur(id_utilisateur));
-            parameters.Add("id_utilisateur", id_utilisateur + "");
+            parameters.Add("id_utilisateur", id_utilisateur);
 
             System.Console.WriteLine("Mise à jour : {0} / Avant = {1}", libelle, CompositionFamiliale_BD.getCount());
 

@@ -101,8 +101,7 @@ namespace lansara.ORM
         /// </summary>
         public static JsonValue generateErrorJson() 
         {
-            JsonValue retourWS = JsonValue.Parse("{\"status\":\"error\"}");
-            return retourWS;
+            return JsonValue.Parse("{\"status\":\"error\"}");
         }
         
         /// <summary>

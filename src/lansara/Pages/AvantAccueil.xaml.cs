@@ -109,8 +109,7 @@ namespace lansara.Pages
 
         private bool AcceptMentionsLegales()
         {
-            bool result = Utilisateur_BD.getUtilisateurConnecte().MentionsLegalesAccepte;
-            return result;
+            return Utilisateur_BD.getUtilisateurConnecte().MentionsLegalesAccepte;
         }
 
         /// <summary>
@@ -144,8 +143,7 @@ namespace lansara.Pages
                 // A failed item keeps the member's old date, so the next update asks again.
                 if (erreur == 0)
                 {
-                    Utilisateur user;
-                    user = Utilisateur_BD.getUtilisateurConnecte();
+                    Utilisateur user = Utilisateur_BD.getUtilisateurConnecte();
                     // The server date is parsed with the invariant culture using the shared
                     // update-date format; a mismatch throws FormatException.
                     user.date_derniere_maj = DateTime.ParseExact(date_mise_a_jour_courante, TerminalUtils.DATE_FORMAT_MAJ, CultureInfo.InvariantCulture);

@@ -99,8 +99,7 @@ namespace lansara.Pages
 
         private void BtnAccpeter_OnClicked(object sender, EventArgs e)
         {
-            Utilisateur user;
-            user = Utilisateur_BD.getUtilisateurConnecte();
+            Utilisateur user = Utilisateur_BD.getUtilisateurConnecte();
             // Acceptance and its time are saved on the connected user before moving on to the
             // pre-home page.
             user.MentionsLegalesAccepte = true;

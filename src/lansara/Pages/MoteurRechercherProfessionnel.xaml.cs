@@ -13,7 +13,7 @@ using Position = Xamarin.Forms.Maps.Position;
 
 namespace lansara.Pages
 {
-    public partial class MoteurRechercherProfessionnel : global::Xamarin.Forms.ContentPage
+    public partial class MoteurRechercherProfessionnel : ContentPage
     {
         private ProSantesRepository Repository;
 
@@ -249,8 +249,7 @@ namespace lansara.Pages
                 + Math.Cos(lat1) * Math.Cos(lat2)
                 * Math.Cos(deltaLon));
 
-            double dist = 6378137 * x;
-            return dist;
+            return 6378137 * x;
         }
 
         private async void BtnVisualiserCarte_OnClicked(object sender, EventArgs e)

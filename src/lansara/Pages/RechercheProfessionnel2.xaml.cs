@@ -71,8 +71,7 @@ namespace lansara.Pages
 
             double lati = -21.117648 + r1;
             double long_ = 55.514083 + r2;
-            Position p = new Position(lati, long_);
-            return p;
+            return new Position(lati, long_);
         }
 
         private async Task SetupMap()
@@ -160,12 +159,12 @@ namespace lansara.Pages
 
                         Console.WriteLine("Nouveau POINT " + buff.Pin.Position.Longitude.ToString() + " ( " + pos.Longitude.ToString() + ") / " + buff.Pin.Position.Latitude.ToString() + " ( " + pos.Latitude.ToString() + ")");
                         Console.WriteLine("Add CLicked event : Label : " + buff.Pin.Label);
-                        buff.Pin.Clicked += new EventHandler((sender, e) =>
+                        buff.Pin.Clicked += (sender, e) =>
                         {
                             Pin p = (Pin)sender;
                             Console.WriteLine("Label : " + p.Label + " @ " + p.Position.Latitude.ToString() + " / " + p.Position.Longitude.ToString());
                             afficheInfosCoordonnees(p.Position.Latitude, p.Position.Longitude);
-                        });
+                        };
                         toAdd.Add(buff);
                     }
                 }

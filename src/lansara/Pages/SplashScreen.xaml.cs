@@ -64,7 +64,7 @@ namespace lansara.Pages {
             foreach (ObjetMaj e in ListeObjets)
             {
                 // mise a jour de la progress bar.
-                ProgressBarSplar.Progress = ((double)counter)/((double)ListeObjets.Count);
+                ProgressBarSplar.Progress = (double)counter / ListeObjets.Count;
                 await e.maj();
                 if (e.getStatus() == ObjetMaj.STATUS_ERROR) erreur++;
                 counter++;

@@ -63,12 +63,11 @@ namespace lansara.Pages
 
                     if (File.Exists(documentsPath))
                         File.Delete(documentsPath);
-                    var content = pdf;
                     using (var writer = File.Create(documentsPath))
                     {
                         // Throws FormatException on invalid base64, which is unhandled in this
                         // async void method.
-                        byte[] b = Convert.FromBase64String(content);
+                        byte[] b = Convert.FromBase64String(pdf);
                         writer.Write(b, 0, b.Length);
                     }
                 }
