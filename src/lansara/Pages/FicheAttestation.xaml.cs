@@ -74,7 +74,7 @@ namespace lansara.Pages
             if (result != null && result.ContainsKey("filename") && result.ContainsKey("pdf_base64") && result.ContainsKey("url"))
             {
                 string path;
-                if (Device.RuntimePlatform.Equals("iOS"))
+                if (Device.RuntimePlatform.Equals(Device.iOS))
                 {
                     path = CheminDansDossier(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),  result["filename"]);
                     // A file name that escapes the folder aborts silently: nothing is written or

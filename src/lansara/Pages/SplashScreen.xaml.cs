@@ -82,7 +82,7 @@ namespace lansara.Pages {
         /// </summary>
         public override void terminate(int id, string status)
         {
-            if (status == "O.K." ) {}
+            if (status == ObjetMaj.STATUS_OK ) {}
             // On verifie que toutes les actions de mise à jour sont terminées.
             Boolean isAllTerminated = true;
             foreach (ObjetMaj od in this.ListeObjets) if (!od.isTerminated() || od.getStatus() == ObjetMaj.STATUS_ERROR) { isAllTerminated = false; break; }
