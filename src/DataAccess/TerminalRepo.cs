@@ -119,7 +119,7 @@ namespace DataAccess
             {
                 if (!String.IsNullOrEmpty(util.password_hashed))
                 {
-                    Xamarin.Auth.AccountStore store = (new lansara.Droid.LansaraAccount()).account;
+                    Xamarin.Auth.AccountStore store = (new lansara.Droid.LansaraAccount()).store;
                     foreach (Xamarin.Auth.Account ancien in store.FindAccountsForService(util.password_hashed))
                         store.Delete(ancien, util.password_hashed);
                 }
@@ -134,7 +134,7 @@ namespace DataAccess
                     Xamarin.Auth.Account account_auth = new Xamarin.Auth.Account();
                     account_auth.Username = util.login;
                     account_auth.Properties.Add("Password", co.password);
-                    (new lansara.Droid.LansaraAccount()).account.Save(account_auth, util.password_hashed);
+                    (new lansara.Droid.LansaraAccount()).store.Save(account_auth, util.password_hashed);
                 }
             }
 

@@ -43,7 +43,7 @@ namespace lansara.Tests
                 var membre = Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId);
                 Assert.Equal(AppDriver.MarieEmail, membre.login);
                 Assert.True(Utilisateur_BD.comparePassword(AppDriver.MariePassword, membre.password_hashed));
-                var compte = Assert.Single(new lansara.Droid.LansaraAccount().account.FindAccountsForService(membre.password_hashed));
+                var compte = Assert.Single(new lansara.Droid.LansaraAccount().store.FindAccountsForService(membre.password_hashed));
                 Assert.Equal(AppDriver.MariePassword, compte.Properties["Password"]);
             });
             AppDriver.Start(signedOut: false);
@@ -69,13 +69,13 @@ namespace lansara.Tests
 
             // Signed in again with "remember me" off, the account store keeps no clear password.
             string hash = AndroidHost.Run(() => Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId).password_hashed);
-            Assert.Single(AndroidHost.Run(() => new lansara.Droid.LansaraAccount().account.FindAccountsForService(hash)));
+            Assert.Single(AndroidHost.Run(() => new lansara.Droid.LansaraAccount().store.FindAccountsForService(hash)));
             AppDriver.EnterCredentials(AppDriver.MarieEmail, AppDriver.MariePassword, false);
             AppDriver.NewsPage();
             AndroidHost.Run(() =>
             {
                 Assert.Equal("", Utilisateur_BD.getByIdUtilisateur(AppDriver.MarieId).password_hashed);
-                Assert.Empty(new lansara.Droid.LansaraAccount().account.FindAccountsForService(hash));
+                Assert.Empty(new lansara.Droid.LansaraAccount().store.FindAccountsForService(hash));
             });
         }
 

@@ -4,13 +4,13 @@ namespace lansara.Droid
 {
     public class LansaraAccount
     {
-        public AccountStore account { get; set; }
+        public AccountStore store { get; set; }
 
         public LansaraAccount()
         {
             // Xamarin.Auth account store, bound to the current Android context through
             // Forms.Context.
-            account = AccountStore.Create(Forms.Context);
+            store = AccountStore.Create(Forms.Context);
         }
     }
 }

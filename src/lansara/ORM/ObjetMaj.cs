@@ -122,9 +122,9 @@ namespace lansara.ORM
                     {
                         // Each dictionary entry becomes one request parameter, with the key as its
                         // name.
-                        foreach(string action in param.Keys)
+                        foreach(string nomParam in param.Keys)
                         {
-                            interrogeWeb.AddParam(action, param[action]);
+                            interrogeWeb.AddParam(nomParam, param[nomParam]);
                         }
                     }
                     JsonValue retourWS;

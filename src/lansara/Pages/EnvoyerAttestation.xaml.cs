@@ -7,13 +7,13 @@ namespace lansara.Pages
 {
     public partial class EnvoyerAttestation : ContentPage
     {
-        public string IdAhesion { get; set; }
+        public string IdAdhesion { get; set; }
         public string Action { get; set; }
 
         public EnvoyerAttestation(string idAdhesion, string action)
         {
             InitializeComponent();
-            IdAhesion = idAdhesion;
+            IdAdhesion = idAdhesion;
             Action = action;
         }
         
@@ -29,7 +29,7 @@ namespace lansara.Pages
             var result = await DataAccess.SendAttestationWs.Push(new DataAccess.SendAttestation
             {
                 IdCrypte = DataAccess.TerminalUtils.getIdUtilisateurConnecte(),
-                IdAdhesion = IdAhesion,
+                IdAdhesion = IdAdhesion,
                 Email = EntryMail.Text,
                 Action = Action
             });

@@ -34,7 +34,7 @@ namespace lansara.Pages
             if (user != null && !String.IsNullOrEmpty(user.login))
             {
                 login_login.Text = user.login;
-                foreach (var compte in new lansara.Droid.LansaraAccount().account.FindAccountsForService(user.password_hashed))
+                foreach (var compte in new lansara.Droid.LansaraAccount().store.FindAccountsForService(user.password_hashed))
                     login_password.Text = compte.Properties["Password"];
                 switchRememberMe.IsToggled = true;
             }

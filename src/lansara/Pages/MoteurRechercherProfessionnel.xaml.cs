@@ -94,8 +94,8 @@ namespace lansara.Pages
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            var toluca = DataAccess.TerminalUtils.getTerminal().ModeDeconnecte;
-            if (!toluca)
+            var modeDeconnecte = DataAccess.TerminalUtils.getTerminal().ModeDeconnecte;
+            if (!modeDeconnecte)
             {
                 // The lookup runs from the UI thread so the switch can be set after it. A timeout or
                 // failure is swallowed, leaving the position at (0, 0).
@@ -117,7 +117,7 @@ namespace lansara.Pages
                     }
                     // Once the position attempt has finished, the switch is enabled only when a
                     // position is known, so "around me" never starts from (0, 0).
-                    SwitchAroundMe.IsEnabled = !toluca && MyCurrentposition.Latitude.CompareTo(0) != 0;
+                    SwitchAroundMe.IsEnabled = !modeDeconnecte && MyCurrentposition.Latitude.CompareTo(0) != 0;
                 });
             }
         }
@@ -170,9 +170,9 @@ namespace lansara.Pages
                         ApplyFilter();
                     }
                 }
-                catch (Exception location)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(location.Message);
+                    Console.WriteLine(ex.Message);
                     // On a geocoding failure the switch is turned back off, which raises Toggled
                     // again and runs the off branch.
                     SwitchAroundMe.IsToggled = false;

@@ -46,17 +46,17 @@ namespace lansara.Pages
 
 
         /// <summary>
-        /// proSantes selects which professionals are shown; myCurrentPostion is used to centre the
+        /// proSantes selects which professionals are shown; myCurrentPosition is used to centre the
         /// map when no professional is selected or in "around me" mode.
         /// </summary>
-        public RechercheProfessionnel(List<ProSante> proSantes, ProSante selectedProSante, Boolean autourDeMoi, Position myCurrentPostion)
+        public RechercheProfessionnel(List<ProSante> proSantes, ProSante selectedProSante, Boolean autourDeMoi, Position myCurrentPosition)
         {
             InitializeComponent();
 
             AutourDeMoi = autourDeMoi;
             SelectedProsante = selectedProSante;
             ProSantes = proSantes;
-            MyCurrentposition = myCurrentPostion;
+            MyCurrentposition = myCurrentPosition;
             coordinates = new Dictionary<double, Dictionary<double, List<ProSante>>>();
             PinToAdd = new List<CustomPin>();
             SelectedView.ItemsSource = SelectedItem;

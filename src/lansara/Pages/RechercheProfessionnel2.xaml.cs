@@ -61,7 +61,7 @@ namespace lansara.Pages
         /// Gives a point up to 0.2 degrees away from a fixed centre on each axis, e.g. r1 = -0.05
         /// gives latitude -21.167648.
         /// </summary>
-        private Position randomPostion()
+        private Position randomPosition()
         {
             double a = 0.2;
             double b = -0.2;
@@ -96,7 +96,7 @@ namespace lansara.Pages
             await Task.Run(() =>
             {
                 Console.WriteLine("MAPS RANDOM : IN");
-                // Reseeding with a fixed value makes randomPostion repeat the same sequence on
+                // Reseeding with a fixed value makes randomPosition repeat the same sequence on
                 // every load.
                 myRandom = new Random(516321);
 

@@ -38,11 +38,11 @@ namespace lansara.Pages
 
         async private void ClicFamille(object sender, EventArgs e)
         {
-            ContentPage contratPage = new ListeCompositionFamiliale
+            ContentPage famillePage = new ListeCompositionFamiliale
             {
                 Title = "Ma composition familiale",
             };
-            await Navigation.PushAsync(contratPage);
+            await Navigation.PushAsync(famillePage);
         }
 
         async private void ClicPassword(object sender, EventArgs e)
@@ -63,11 +63,11 @@ namespace lansara.Pages
                 }
                 else
                 {
-                    ContentPage contratPage = new MotDePasse
+                    ContentPage motDePassePage = new MotDePasse
                     {
                         Title = "Mot de passe oublié / Modification mot de passe",
                     };
-                    await Navigation.PushAsync(contratPage);
+                    await Navigation.PushAsync(motDePassePage);
                 }
             }
         }
@@ -96,11 +96,11 @@ namespace lansara.Pages
 
         async private void ClicAdresse(object sender, EventArgs e)
         {
-            ContentPage contratPage = new ChangementAdresse
+            ContentPage adressePage = new ChangementAdresse
             {
                 Title = "Changement d'adresse"
             };
-            await Navigation.PushAsync(contratPage);
+            await Navigation.PushAsync(adressePage);
         }
 
 

@@ -17,16 +17,16 @@ namespace lansara.Pages {
         /// </summary>
         List<ObjetMaj> ListeObjets;
         public String date_mise_a_jour_courante;
-        private static ProgressBar ProgressBarSplar { get;  set; }
+        private static ProgressBar ProgressBarSplash { get;  set; }
 
         public SplashScreen() {
             InitializeComponent();
             // Static, so a second SplashScreen replaces the bar that the first instance's loop is
             // updating.
-            ProgressBarSplar = new ProgressBar() {
+            ProgressBarSplash = new ProgressBar() {
                 Scale = 2
             };
-            PageLoading.Children.Add(ProgressBarSplar);
+            PageLoading.Children.Add(ProgressBarSplash);
         }
 
         protected override async void OnAppearing()
@@ -64,7 +64,7 @@ namespace lansara.Pages {
             foreach (ObjetMaj e in ListeObjets)
             {
                 // mise a jour de la progress bar.
-                ProgressBarSplar.Progress = (double)counter / ListeObjets.Count;
+                ProgressBarSplash.Progress = (double)counter / ListeObjets.Count;
                 await e.maj();
                 if (e.getStatus() == ObjetMaj.STATUS_ERROR) erreur++;
                 counter++;
